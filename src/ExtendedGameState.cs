@@ -5,6 +5,7 @@ namespace FiringRange
     /// </summary>
     static class ExtendedGameState
     {
+        public const int MainMenu = 0;
         public const int Playing = 10;
         public const int Loading = 11;
         public const int Settings = 12;

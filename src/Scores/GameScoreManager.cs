@@ -4,7 +4,7 @@ using Quasar.GameUtils.Scores;
 using Quasar.GameUtils.XBLIG.Scores;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Player;
-using Quasar.Global.Timer;
+using static Quasar.Global.Timer;
 using Quasar.GameUtils.XBLIG.Net;
 
 namespace FiringRange.Scores

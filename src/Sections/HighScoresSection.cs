@@ -21,7 +21,7 @@ namespace FiringRange.Sections {
     /// </summary>
     internal class HighScoresSection: GUISection {
         ProHighscores<GameHighscore> highScores;
-        public HighScoresSection(): base(GameSectionIds.HighScores, new Layout("", LanguageManager.Texts["HIGH_SCORES_CAPS"], Template.ExtendedGameTemplate.Template)) {
+        public HighScoresSection(): base(ExtendedGameState.HighScores, new Layout("", LanguageManager.Texts["HIGH_SCORES_CAPS"], Template.ExtendedGameTemplate.Template)) {
             highScores=new ProHighscores<GameHighscore>(GameScoreManager.Instance, Layout);
             highScores.OnCancel+=highScores_OnCancel;
             Layout.AddControl(highScores);
@@ -44,7 +44,7 @@ namespace FiringRange.Sections {
             return true;
         }
         private void GoBack() {
-            (Engine.Game as BaseGame).NextGameSectionId=GameSectionIds.MainMenu;
+            (Engine.Game as BaseGame).NextGameSectionId=ExtendedGameState.MainMenu;
         }
 
         /// <summary>

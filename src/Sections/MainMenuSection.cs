@@ -9,7 +9,6 @@ using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GameUtils.Game;
-using Quasar.Audio;
 using Quasar.Common;
 using FiringRange.Logic.Mode.Arcade;
 using Quasar.Input;
@@ -17,7 +16,6 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Shaders;
-using FiringRange.Items.MainMenu;
 
 namespace FiringRange.Sections {
     internal class MainMenuSection: GUISection {
@@ -27,7 +25,7 @@ namespace FiringRange.Sections {
         /// mode.
         /// </summary>
         bool purchaseButtonRemoved = true;
-        public MainMenuSection(): base(GameSectionIds.MainMenu, new Layout("", LanguageManager.Texts["MAIN_MENU"], Template.ExtendedGameTemplate.Template)) {
+        public MainMenuSection(): base(ExtendedGameState.MainMenu, new Layout("", LanguageManager.Texts["MAIN_MENU"], Template.ExtendedGameTemplate.Template)) {
             // Clears any controller binding left from earlier, so any pad can drive the main menu.
             InputManager.ClearIndices();
             Group buttonGroup = new Group(Layout);
@@ -54,7 +52,7 @@ namespace FiringRange.Sections {
         /// </summary>
         private void HighScoresButtonClick(Button button, PlayerIndex whoPressed) {
             if (!PlatformInterface.Instance.IsTrial)
-                BaseGame.Instance.NextGameSectionId=GameSectionIds.HighScores;
+                BaseGame.Instance.NextGameSectionId=ExtendedGameState.HighScores;
             else
                 Layout.ShowDialog(LanguageManager.Texts["TRIAL_MODE_TITLE"], LanguageManager.Texts["SCORES_TRIAL"], DialogOptions.YesNo, OnPurchaseDialog);
         }
@@ -105,7 +103,7 @@ namespace FiringRange.Sections {
 
         private void ExtrasButtonClick(Button button, PlayerIndex whoPressed) {
             InputManager.SetIndex(whoPressed);
-            (Engine.Game as BaseGame).NextGameSectionId=GameSectionIds.Extras;
+            (Engine.Game as BaseGame).NextGameSectionId=ExtendedGameState.Extras;
         }
         private void OnExitDialog(DialogResult result, PlayerIndex whoPressed) {
             if (result == DialogResult.Yes)
@@ -119,7 +117,7 @@ namespace FiringRange.Sections {
             ArcadeGameSetup setup=new ArcadeGameSetup(whoPressed);
             GameManager.SetSetup(setup);
             GameManager.StartGame();
-            (Engine.Game as BaseGame).NextGameSectionId=GameSectionIds.Stage;
+            (Engine.Game as BaseGame).NextGameSectionId=ExtendedGameState.Loading;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using Quasar.GUI.Controls;
 using Quasar.Input;
 using Microsoft.Xna.Framework;
 using Quasar.Language;
-using FiringRange.Logic.Customization;
 
 namespace FiringRange.Sections
 {

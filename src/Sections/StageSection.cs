@@ -17,16 +17,14 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Player;
 using Quasar.GameUtils.Render.Effects;
 using FiringRange.Scenes;
-using FiringRange.Shaders;
 using FiringRange.Template;
 using Quasar.GameUtils.Render.Effects.Utils;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Storage;
-using FiringRange.Localization;
 using Quasar.Global;
 using Quasar.Globals;
 using Quasar.Global.Telemetry;
-using Quasar.Global.Timer;
+using static Quasar.Global.Timer;
 using Quasar.Graphics;
 using Quasar.Input;
 using Quasar.Language;
@@ -35,7 +33,7 @@ using FiringRange.Logic.Mode.Arcade;
 using Quasar.GameUtils.Render.Shaders.Utils;
 using Quasar.GameUtils;
 using Quasar.Render.Sorters;
-using FiringRange.Logic.Stage.Weapon;
+using static FiringRange.Logic.Stage.Weapon;
 using ImageSource = Quasar.ContentPipeline.ImageSource;
 using PlayerIndex = Microsoft.Xna.Framework.PlayerIndex;
 
@@ -314,13 +312,13 @@ namespace FiringRange.Sections
       switch (action)
       {
         case HUDScene.EFinishAction.Exit:
-          ((BaseGame)Engine.Game).NextGameSectionId = (int)Section.Menu;
+          ((BaseGame)Engine.Game).NextGameSectionId = ExtendedGameState.MainMenu;
           break;
         case HUDScene.EFinishAction.Retry:
-          ((BaseGame)Engine.Game).NextGameSectionId = (int)Section.Stage;
+          ((BaseGame)Engine.Game).NextGameSectionId = ExtendedGameState.Loading;
           break;
         case HUDScene.EFinishAction.NextLevel:
-          ((BaseGame)Engine.Game).NextGameSectionId = (int)Section.Stage;
+          ((BaseGame)Engine.Game).NextGameSectionId = ExtendedGameState.Loading;
           break;
         default:
           break;

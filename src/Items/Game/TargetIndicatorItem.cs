@@ -4,7 +4,6 @@ using Quasar.GameUtils.Template;
 using Quasar.Elements;
 using FiringRange.Logic.Stage;
 using FiringRange.Logic;
-using FiringRange.Data;
 using Quasar.Tweening;
 using Microsoft.Xna.Framework;
 using Quasar.Elements.Cameras;

@@ -29,7 +29,7 @@ namespace FiringRange.Items.Game
             Mesh.FirstMaterial.Shininess=8;
         
             bool small = target.Size == Target.TargetSize.Small;
-            SkinManager.SkinCategory skinCategory = small ? SkinManager.SkinCategory.SmallTargets : SkinManager.SkinCategory.Targets;
+            SkinManager.SkinCategory skinCategory = small ? SkinManager.SkinCategory.SmallTarget : SkinManager.SkinCategory.Target;
 
             SkinManager.ObjectSkin skin=SkinManager.Instance.GetCurrentSkin(skinCategory) as SkinManager.ObjectSkin;
             Mesh.Texture =

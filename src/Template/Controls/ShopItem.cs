@@ -9,16 +9,13 @@ using Quasar.Global;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Textures;
-using FiringRange.Input;
 using FiringRange.Logic.Mode.Arcade;
 using FiringRange.Logic;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Template;
-using FiringRange.Satelitte;
 using FiringRange.Scenes;
 using Quasar.GameUtils.Game;
 using FiringRange.Logic.Mode;
-using FiringRange.HighScore;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace FiringRange.Template.Controls

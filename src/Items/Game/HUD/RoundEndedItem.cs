@@ -1,4 +1,5 @@
 using System;
+using Quasar;
 using Microsoft.Xna.Framework;
 using Quasar.Elements;
 using Quasar.Global;

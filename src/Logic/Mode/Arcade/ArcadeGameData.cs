@@ -310,7 +310,7 @@ namespace FiringRange.Logic.Mode.Arcade
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Summit);
                 }
 
-                if (count >= 5 && scores[0].CompareGamer(Player.GetPlayerName(persistentData.Setup.PlayerIndex)))
+                if (count >= 5 && scores[0].CompareGamer(Quasar.GameUtils.Player.Player.GetPlayerName(persistentData.Setup.PlayerIndex)))
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Summit);
                 }

@@ -9,7 +9,7 @@ using Quasar.GameUtils.Storage;
 using Quasar.Global;
 using Quasar.Globals;
 using Microsoft.Xna.Framework;
-using FiringRange.Logic.Stage.Weapon;
+using static FiringRange.Logic.Stage.Weapon;
 
 namespace FiringRange.Logic.Mode.Arcade
 {

@@ -1,0 +1,216 @@
+// Stand-in for part of the Quasar engine: awards (Quasar.GameUtils.Awards), read from the game's
+// Content/Awards.xml and kept per gamertag in storage.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Quasar.GameUtils.Storage;
+using Quasar.Global;
+
+namespace Quasar.GameUtils.Awards
+{
+    /// <summary>
+    /// The awards of Content/Awards.xml (&lt;Award id="..." [target="n"]/&gt;). UnlockAward unlocks once
+    /// per player and prints "award unlocked: &lt;id&gt;"; IncAwardProgress counts one and unlocks at the
+    /// target (1 when the award has none). Each gamertag's state is the storage file
+    /// awards_&lt;gamertag&gt;.xml; Update writes the changed ones.
+    /// </summary>
+    public class AwardManager
+    {
+        static AwardManager instance;
+
+        readonly List<string> ids = new List<string>();
+        readonly Dictionary<string, int> targets = new Dictionary<string, int>();
+        readonly Dictionary<string, PlayerAwards> players = new Dictionary<string, PlayerAwards>();
+
+        class PlayerAwards
+        {
+            public string Gamertag;
+            public readonly Dictionary<string, int> Progress = new Dictionary<string, int>();
+            public readonly HashSet<string> Unlocked = new HashSet<string>();
+            public bool Dirty;
+            public bool WritePosted;
+        }
+
+        AwardManager()
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, "Content", "Awards.xml");
+            try
+            {
+                foreach (XElement award in XDocument.Load(path).Root.Elements("Award"))
+                {
+                    string id = award.GetAttribute("id");
+                    if (id.Length == 0 || targets.ContainsKey(id))
+                        continue;
+                    ids.Add(id);
+                    targets[id] = award.HasAttribute("target") ? Math.Max(1, award.ParseIntAttribute("target")) : 1;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("awards: cannot read " + path + " (" + e.Message + ")");
+            }
+        }
+
+        public static AwardManager Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>Makes Instance (once); PlatformInterface.InitAwardManager calls it.</summary>
+        internal static void Create()
+        {
+            if (instance == null)
+                instance = new AwardManager();
+        }
+
+        public void UnlockAward(PlayerIndex player, string awardId)
+        {
+            PlayerAwards state = StateFor(player);
+            if (!state.Unlocked.Add(awardId))
+                return;
+            state.Dirty = true;
+            Console.WriteLine("award unlocked: " + awardId);
+        }
+
+        public void IncAwardProgress(PlayerIndex player, string awardId)
+        {
+            PlayerAwards state = StateFor(player);
+            if (state.Unlocked.Contains(awardId))
+                return;
+
+            int progress;
+            state.Progress.TryGetValue(awardId, out progress);
+            progress++;
+            state.Progress[awardId] = progress;
+            state.Dirty = true;
+
+            if (progress >= TargetOf(awardId))
+                UnlockAward(player, awardId);
+        }
+
+        /// <summary>Posts a queued write for every gamertag whose awards changed.</summary>
+        public void Update()
+        {
+            foreach (PlayerAwards state in players.Values)
+            {
+                if (!state.Dirty || state.WritePosted)
+                    continue;
+                state.Dirty = false;
+                state.WritePosted = true;
+                StorageManager.Instance.Post(Write, state, StorageManager.IOType.NonBlockingWrite, StorageManager.IOPriority.Low);
+            }
+        }
+
+        /// <summary>
+        /// Every award of Awards.xml in file order with its state for the player: "unlocked",
+        /// "locked", or "n/target" for a progress award not yet unlocked.
+        /// </summary>
+        internal IEnumerable<KeyValuePair<string, string>> Describe(PlayerIndex player)
+        {
+            PlayerAwards state = StateFor(player);
+            List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
+            foreach (string id in ids)
+            {
+                string text;
+                if (state.Unlocked.Contains(id))
+                {
+                    text = "unlocked";
+                }
+                else if (targets[id] > 1)
+                {
+                    int progress;
+                    state.Progress.TryGetValue(id, out progress);
+                    text = progress + "/" + targets[id];
+                }
+                else
+                {
+                    text = "locked";
+                }
+                list.Add(new KeyValuePair<string, string>(id, text));
+            }
+            return list;
+        }
+
+        int TargetOf(string awardId)
+        {
+            int target;
+            return targets.TryGetValue(awardId, out target) ? target : 1;
+        }
+
+        PlayerAwards StateFor(PlayerIndex player)
+        {
+            string gamertag = Quasar.GameUtils.Player.Player.GetPlayerName(player);
+            PlayerAwards state;
+            if (!players.TryGetValue(gamertag, out state))
+            {
+                state = new PlayerAwards { Gamertag = gamertag };
+                players[gamertag] = state;
+                StorageManager.Instance.Exec(Read, state, StorageManager.IOType.BlockingRead);
+            }
+            return state;
+        }
+
+        static string FileFor(PlayerAwards state)
+        {
+            return StorageManager.PlayerFileName("awards_", state.Gamertag, ".xml");
+        }
+
+        static void Read(IsolatedStorageFile container, object data)
+        {
+            PlayerAwards state = (PlayerAwards)data;
+            if (container == null || !container.FileExists(FileFor(state)))
+                return;
+
+            XDocument doc;
+            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Open, FileAccess.Read))
+            {
+                doc = XDocument.Load(stream);
+            }
+            foreach (XElement award in doc.Root.Elements("Award"))
+            {
+                string id = award.GetAttribute("id");
+                if (id.Length == 0)
+                    continue;
+                if (award.ParseBoolAttribute("unlocked"))
+                    state.Unlocked.Add(id);
+                if (award.HasAttribute("progress"))
+                    state.Progress[id] = award.ParseIntAttribute("progress");
+            }
+        }
+
+        static void Write(IsolatedStorageFile container, object data)
+        {
+            PlayerAwards state = (PlayerAwards)data;
+            state.WritePosted = false;
+            if (container == null)
+                return;
+
+            XElement root = new XElement("Awards");
+            root.SetAttribute("gamertag", state.Gamertag);
+            HashSet<string> written = new HashSet<string>();
+            foreach (string id in state.Unlocked)
+                written.Add(id);
+            foreach (string id in state.Progress.Keys)
+                written.Add(id);
+            foreach (string id in written)
+            {
+                XElement award = new XElement("Award");
+                award.SetAttribute("id", id);
+                if (state.Unlocked.Contains(id))
+                    award.SetAttribute("unlocked", "true");
+                int progress;
+                if (state.Progress.TryGetValue(id, out progress))
+                    award.SetLongAttribute("progress", progress);
+                root.Add(award);
+            }
+
+            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Create))
+            {
+                new XDocument(root).Save(stream);
+            }
+        }
+    }
+}
