@@ -59,11 +59,13 @@ namespace Quasar.GameUtils.Awards
             get { return instance; }
         }
 
-        /// <summary>Makes Instance (once); PlatformInterface.InitAwardManager calls it.</summary>
+        /// <summary>
+        /// Makes Instance; PlatformInterface.InitAwardManager calls it at every start, so each start
+        /// reads the saved awards afresh.
+        /// </summary>
         internal static void Create()
         {
-            if (instance == null)
-                instance = new AwardManager();
+            instance = new AwardManager();
         }
 
         public void UnlockAward(PlayerIndex player, string awardId)
