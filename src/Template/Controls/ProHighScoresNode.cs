@@ -7,6 +7,7 @@ using Quasar.GameUtils.Template.Controls;
 using Quasar.GameUtils.Template.Controls.Selectors;
 using Quasar.GameUtils.Template.Dialogs;
 using FiringRange.Scores;
+using Quasar.GameUtils.Scores;
 using Quasar.Global;
 using Quasar.Language;
 using Quasar.Meshes;
@@ -127,6 +128,50 @@ namespace FiringRange.Template.Controls
 
             // The selector is stored only after the panel is built.
             this.selector = selector;
+        }
+
+        protected override void DoUpdate()
+        {
+            // Each row shows the record at FirstRow + row of the selector's period; positions are
+            // one-based and rows past the last record stay blank.
+            for (int i = 0; i < entries.Count; i++)
+            {
+                GameHighscore record = selector.RowRecord(i);
+
+                entries[i].pos.StringBuilder.Length = 0;
+                entries[i].gamertag.StringBuilder.Length = 0;
+                entries[i].score.StringBuilder.Length = 0;
+                entries[i].level.StringBuilder.Length = 0;
+
+                if (record != null)
+                {
+                    entries[i].pos.StringBuilder.AppendNumber(selector.FirstRow + i + 1);
+                    entries[i].gamertag.StringBuilder.Append(record.Gamer);
+                    entries[i].score.StringBuilder.AppendNumber(record.Score, AppendNumberOptions.AddSpaces);
+                    entries[i].level.StringBuilder.AppendNumber(record.Level);
+                }
+            }
+
+            switch (selector.Period)
+            {
+                case ScorePeriod.AllTime:
+                    periodText.Text = LanguageExtender.Translate("ALL_TIME");
+                    break;
+                case ScorePeriod.Monthly:
+                    periodText.Text = LanguageExtender.Translate("MONTHLY");
+                    break;
+                case ScorePeriod.Weekly:
+                    periodText.Text = LanguageExtender.Translate("WEEKLY");
+                    break;
+                case ScorePeriod.Daily:
+                    periodText.Text = LanguageExtender.Translate("DAILY");
+                    break;
+            }
+
+            // Every record the manager holds is listed: there is one filter.
+            filterText.Text = LanguageExtender.Translate("OVERALL");
+
+            base.DoUpdate();
         }
 
         public override void Dispose()
