@@ -48,10 +48,7 @@ namespace Quasar.GameUtils.Scores
         }
 
         /// <summary>False: a higher score ranks first.</summary>
-        public static bool ReverseOrder
-        {
-            get { return false; }
-        }
+        public static bool ReverseOrder { get; internal set; }
 
         public string Gamer { get; private set; }
 
@@ -289,8 +286,9 @@ namespace Quasar.GameUtils.Scores
     /// <summary>
     /// Keeps every record; reads them from storage (highscores.dat) when made and writes them on
     /// Save. While Enabled and FIRINGRANGE_PEERS names a folder, every 5 s of Timer.DefaultTimer
-    /// Update writes the local records to &lt;pid&gt;.scores there, one Encode() per line, and adds
-    /// the valid records of the other files as non-local ones.
+    /// Update writes the local records to &lt;pid&gt;-&lt;n&gt;.scores there (n tells the managers of
+    /// one process apart), one Encode() per line, and adds the valid records of the other files as
+    /// non-local ones; Save writes that file too, so a game that ends still shares its last records.
     /// </summary>
     public class XBLIGScoreManager<T>
     {
@@ -298,13 +296,17 @@ namespace Quasar.GameUtils.Scores
         const string PeersVariable = "FIRINGRANGE_PEERS";
         const long ExchangeInterval = 5000;
 
+        static int managersMade;
+
         readonly List<T> records = new List<T>();
+        readonly string peerFileName;
         long lastExchange;
 
         public XBLIGScoreManager(SimpleScoreOrganizer<T> organizer)
         {
             ScoreOrganizer = organizer;
             organizer.Manager = this;
+            peerFileName = Environment.ProcessId.ToString(CultureInfo.InvariantCulture) + "-" + (++managersMade).ToString(CultureInfo.InvariantCulture) + ".scores";
             StorageManager.Instance.Exec(ReadRecords, null, StorageManager.IOType.BlockingRead);
         }
 
@@ -356,7 +358,7 @@ namespace Quasar.GameUtils.Scores
             if (now - lastExchange < ExchangeInterval)
                 return;
             lastExchange = now;
-            ExchangeWithPeers();
+            ExchangeWithPeers(true);
         }
 
         /// <summary>The records of the period (Monthly, Weekly, Daily: the last 30, 7, 1 days), best first.</summary>
@@ -377,10 +379,12 @@ namespace Quasar.GameUtils.Scores
             return result;
         }
 
-        /// <summary>Writes every record but the sample ones to storage now.</summary>
+        /// <summary>Writes every record but the sample ones to storage now; while Enabled, sends the local ones to the peers.</summary>
         public void Save()
         {
             StorageManager.Instance.Post(WriteRecords, null, StorageManager.IOType.BlockingWrite, StorageManager.IOPriority.Low);
+            if (Enabled)
+                ExchangeWithPeers(false);
         }
 
         internal static Highscore AsHighscore(T record)
@@ -428,7 +432,7 @@ namespace Quasar.GameUtils.Scores
             }
         }
 
-        void ExchangeWithPeers()
+        void ExchangeWithPeers(bool receive)
         {
             string folder = Environment.GetEnvironmentVariable(PeersVariable);
             if (string.IsNullOrEmpty(folder))
@@ -437,7 +441,7 @@ namespace Quasar.GameUtils.Scores
             try
             {
                 Directory.CreateDirectory(folder);
-                string own = Path.GetFullPath(Path.Combine(folder, Environment.ProcessId.ToString(CultureInfo.InvariantCulture) + ".scores"));
+                string own = Path.GetFullPath(Path.Combine(folder, peerFileName));
 
                 List<string> lines = new List<string>();
                 foreach (T record in records)
@@ -447,8 +451,10 @@ namespace Quasar.GameUtils.Scores
                         lines.Add(h.Encode());
                 }
                 File.WriteAllLines(own, lines);
+                if (!receive)
+                    return;
 
-                foreach (string file in Directory.GetFiles(folder))
+                foreach (string file in Directory.GetFiles(folder, "*.scores"))
                 {
                     if (Path.GetFullPath(file) == own)
                         continue;
