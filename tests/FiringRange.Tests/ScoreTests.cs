@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using FiringRange.Scores;
 using Microsoft.Xna.Framework;
@@ -49,6 +50,27 @@ namespace FiringRange.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// Runs the body with saves in a HOME of its own and a GameScoreManager made for it, so the
+        /// records it adds reach no other test.
+        /// </summary>
+        static void Alone(Action body)
+        {
+            string home = Environment.GetEnvironmentVariable("HOME");
+            FieldInfo instance = typeof(GameScoreManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(home, Guid.NewGuid().ToString("N")));
+            instance.SetValue(null, null);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+                instance.SetValue(null, null);
+            }
+        }
+
         static XBLIGScoreManager<GameHighscore> NewManager()
         {
             return new XBLIGScoreManager<GameHighscore>(new GameScoreOrganizer());
@@ -57,40 +79,46 @@ namespace FiringRange.Tests
         [Fact]
         public void FullGameListsStageScoresBestFirstByPeriod()
         {
-            string output = Run(() =>
+            Alone(() =>
             {
-                PlatformInterface.Instance.IsTrial = false;
-                GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 2, 8100000);
-                GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 3, 9200000);
-            }, "Down", "Down", "Down", "A", "", "screen", "RB", "screen", "B", "", "screen");
+                string output = Run(() =>
+                {
+                    PlatformInterface.Instance.IsTrial = false;
+                    GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 2, 8100000);
+                    GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 3, 9200000);
+                }, "Down", "Down", "Down", "A", "", "screen", "RB", "screen", "B", "", "screen");
 
-            string[] screens = output.Split("== ");
-            string list = Array.Find(screens, s => s.StartsWith("HighScoresSection"));
-            Assert.True(list != null, output);
-            Assert.Contains("ALL_TIME", list);
-            Match rows = Regex.Match(list.Replace("\r", ""), @"\n(\d+)\n9 200 000\nPlayer1\n3\n(\d+)\n8 100 000\nPlayer1\n2\n");
-            Assert.True(rows.Success, list);
-            Assert.Equal(int.Parse(rows.Groups[1].Value) + 1, int.Parse(rows.Groups[2].Value));
-            Assert.Contains("MONTHLY", Array.FindLast(screens, s => s.StartsWith("HighScoresSection")));
-            Assert.StartsWith("MainMenuSection", Array.FindLast(screens, s => s.StartsWith("MainMenuSection") || s.StartsWith("HighScoresSection")));
+                string[] screens = output.Split("== ");
+                string list = Array.Find(screens, s => s.StartsWith("HighScoresSection"));
+                Assert.True(list != null, output);
+                Assert.Contains("ALL_TIME", list);
+                Match rows = Regex.Match(list.Replace("\r", ""), @"\n(\d+)\n9 200 000\nPlayer1\n3\n(\d+)\n8 100 000\nPlayer1\n2\n");
+                Assert.True(rows.Success, list);
+                Assert.Equal(int.Parse(rows.Groups[1].Value) + 1, int.Parse(rows.Groups[2].Value));
+                Assert.Contains("MONTHLY", Array.FindLast(screens, s => s.StartsWith("HighScoresSection")));
+                Assert.StartsWith("MainMenuSection", Array.FindLast(screens, s => s.StartsWith("MainMenuSection") || s.StartsWith("HighScoresSection")));
+            });
         }
 
         [Fact]
         public void NewBestIsAnnouncedUnlocksCarePackageAndIsKept()
         {
-            GameHighscore kept = null;
-            string output = Run(() =>
+            Alone(() =>
             {
-                GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 4, 70000000);
-                GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 1, 60000000);
-                kept = GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime)[0];
-            }, "");
+                GameHighscore kept = null;
+                string output = Run(() =>
+                {
+                    GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 4, 70000000);
+                    GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 1, 60000000);
+                    kept = GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime)[0];
+                }, "");
 
-            Assert.Contains("to friends of Player1: SCORE_NOTIFY_70000000_4\n", output.Replace("\r", ""));
-            Assert.DoesNotContain("SCORE_NOTIFY_60000000", output);
-            Assert.Contains("award unlocked: care_package", output);
-            // A new manager reads what the game saved when it ended.
-            Assert.Contains(kept, NewManager().AggregateHighscores(ScorePeriod.AllTime));
+                Assert.Contains("to friends of Player1: SCORE_NOTIFY_70000000_4\n", output.Replace("\r", ""));
+                Assert.DoesNotContain("SCORE_NOTIFY_60000000", output);
+                Assert.Contains("award unlocked: care_package", output);
+                // A new manager reads what the game saved when it ended.
+                Assert.Contains(kept, NewManager().AggregateHighscores(ScorePeriod.AllTime));
+            });
         }
 
         [Fact]
