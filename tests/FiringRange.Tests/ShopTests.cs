@@ -95,6 +95,7 @@ namespace FiringRange.Tests
         {
             string[] toShop = { "Down", "Down", "A", "", "" };
             string poor = RunFullGame(toShop.Concat(new[] { "Right", "A", "", "screen" }).ToArray());
+            Assert.Contains("== ShopSection\nmesh Guns/M1911Mesh", poor);
             Assert.Contains("COULD_NOT_BUY", poor);
             Assert.Contains("NOT_ENOUGH_MONEY", poor);
             Assert.False(SkinManager.Instance.GetSkin(Category.Pistol, "Camo").IsUnlocked);
