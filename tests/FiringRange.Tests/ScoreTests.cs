@@ -14,42 +14,6 @@ namespace FiringRange.Tests
 {
     public class ScoreTests
     {
-        /// <summary>Runs <paramref name="atStart"/> when the pad reads its first line, after the game has started.</summary>
-        sealed class StartHook : StringReader
-        {
-            Action atStart;
-
-            public StartHook(Action atStart, string[] lines) : base(string.Join("\n", lines) + "\n") { this.atStart = atStart; }
-
-            public override string ReadLine()
-            {
-                Action a = atStart;
-                atStart = null;
-                if (a != null)
-                    a();
-                return base.ReadLine();
-            }
-        }
-
-        static string Run(Action atStart, params string[] lines)
-        {
-            TextReader oldIn = Console.In;
-            TextWriter oldOut = Console.Out;
-            StringWriter output = new StringWriter();
-            try
-            {
-                Console.SetIn(new StartHook(atStart, lines));
-                Console.SetOut(output);
-                typeof(FiringRangeGame).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
-            }
-            finally
-            {
-                Console.SetIn(oldIn);
-                Console.SetOut(oldOut);
-            }
-            return output.ToString();
-        }
-
         /// <summary>
         /// Runs the body with saves in a HOME of its own and a GameScoreManager made for it, so the
         /// records it adds reach no other test.
@@ -81,7 +45,7 @@ namespace FiringRange.Tests
         {
             Alone(() =>
             {
-                string output = Run(() =>
+                string output = GameHarness.Run(() =>
                 {
                     PlatformInterface.Instance.IsTrial = false;
                     GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 2, 8100000);
@@ -106,7 +70,7 @@ namespace FiringRange.Tests
             Alone(() =>
             {
                 GameHighscore kept = null;
-                string output = Run(() =>
+                string output = GameHarness.Run(() =>
                 {
                     GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 4, 70000000);
                     GameScoreManager.Instance.SetNewScore(PlayerIndex.One, 1, 60000000);

@@ -58,43 +58,11 @@ namespace FiringRange.Tests
             return text;
         }
 
-        /// <summary>Makes a full game (this test's own call) when the pad reads its first line.</summary>
-        sealed class FullGamePad : StringReader
-        {
-            public FullGamePad(string[] lines) : base(string.Join("\n", lines) + "\n") { }
-
-            public override string ReadLine()
-            {
-                PlatformInterface.Instance.IsTrial = false;
-                return base.ReadLine();
-            }
-        }
-
-        static string RunFullGame(params string[] lines)
-        {
-            TextReader oldIn = Console.In;
-            TextWriter oldOut = Console.Out;
-            StringWriter output = new StringWriter();
-            try
-            {
-                Console.SetIn(new FullGamePad(lines));
-                Console.SetOut(output);
-                typeof(FiringRangeGame).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
-            }
-            finally
-            {
-                Console.SetIn(oldIn);
-                Console.SetOut(oldOut);
-                PlatformInterface.Instance.IsTrial = true;
-            }
-            return output.ToString().Replace("\r", "");
-        }
-
         [Fact]
         public void FullGameBuysWithMoneyAwardsAndSaves()
         {
             string[] toShop = { "Down", "Down", "A", "", "" };
-            string poor = RunFullGame(toShop.Concat(new[] { "Right", "A", "", "screen" }).ToArray());
+            string poor = GameHarness.RunFullGame(toShop.Concat(new[] { "Right", "A", "", "screen" }).ToArray());
             Assert.Contains("== ShopSection\nmesh Guns/M1911Mesh", poor);
             Assert.Contains("COULD_NOT_BUY", poor);
             Assert.Contains("NOT_ENOUGH_MONEY", poor);
@@ -105,7 +73,7 @@ namespace FiringRange.Tests
             SkinManager.Instance.IncMoney(6400);
             string[] buyAll = { "Right", "A", "Right", "A", "RB", "Right", "A", "Right", "A", "RB", "Right", "A", "Right", "A",
                 "RB", "Right", "A", "RB", "Right", "A", "RB", "Right", "A", "RB", "Right", "A", "Right", "A", "Right", "A", "Right", "A", "", "screen" };
-            string rich = RunFullGame(toShop.Concat(buyAll).ToArray());
+            string rich = GameHarness.RunFullGame(toShop.Concat(buyAll).ToArray());
             int firstAward = rich.IndexOf("award unlocked: show_me_the_money");
             Assert.True(firstAward >= 0 && rich.IndexOf("award unlocked: gold_farmer") > firstAward, rich);
             Assert.Contains("SKIN_ACID\nMONEY: 0", rich);
