@@ -44,6 +44,8 @@ namespace Quasar.GameUtils.XBLIG.Game
                 foreach (Mesh mesh in item.Meshes)
                 {
                     AddText(lines, mesh.ScreenText);
+                    if (mesh is Sized2DRectangleMesh && mesh.Texture != null && !string.IsNullOrEmpty(mesh.Texture.Name))
+                        lines.Add("image " + mesh.Texture.Name);
                     if (mesh.Name != null)
                     {
                         Vector3 p = element.World.Translation;

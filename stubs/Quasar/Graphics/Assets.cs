@@ -1,12 +1,21 @@
 // Stand-in for the Quasar engine's texture and shader managers: no art ships and no graphics
-// device exists, so a texture lookup gives null and a shader lookup a placeholder of that name.
+// device exists, so a texture lookup gives an empty placeholder of that name (LoadTexture gives
+// null) and a shader lookup a placeholder of that name.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Quasar.Textures
 {
-    /// <summary>Textures by name; none ship, so every lookup gives null.</summary>
+    /// <summary>
+    /// Textures by name; none ship, so a lookup gives an empty texture object that only carries
+    /// its name (made without a graphics device, never drawn), so `screen` can say which image a
+    /// 2D rectangle shows.
+    /// </summary>
     public class TextureManager
     {
+        static readonly Dictionary<string, Texture2D> named = new Dictionary<string, Texture2D>();
+
         private TextureManager()
         {
         }
@@ -15,7 +24,18 @@ namespace Quasar.Textures
 
         public Texture2D this[string name]
         {
-            get { return null; }
+            get
+            {
+                Texture2D texture;
+                if (!named.TryGetValue(name, out texture))
+                {
+                    texture = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
+                    System.GC.SuppressFinalize(texture);
+                    texture.Name = name;
+                    named[name] = texture;
+                }
+                return texture;
+            }
         }
 
         public static Texture2D LoadTexture(string assetName)
