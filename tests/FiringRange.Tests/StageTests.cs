@@ -1,6 +1,10 @@
 using System.Linq;
 using FiringRange.Logic;
+using FiringRange.Logic.Mode.Arcade;
 using FiringRange.Logic.Stage;
+using FiringRange.Scores;
+using Quasar.GameUtils.Logic.Mode;
+using Quasar.GameUtils.Scores;
 using Microsoft.Xna.Framework;
 using Quasar.Input;
 using Xunit;
@@ -26,6 +30,46 @@ namespace FiringRange.Tests
             Assert.Contains("YOUR_SCORE", screens[5]);
             Assert.Contains("(A) RETRY (B) EXIT", screens[5]);
             Assert.Contains("== MainMenuSection\nMAIN_MENU", screens[5]);
+        }
+
+        [Fact]
+        public void StartPausesWithTheStageClockStillAndExitReturnsToTheMainMenu()
+        {
+            string output = GameHarness.Run("A", "wait 70", "A", "wait 30", "screen", "Start", "wait 100", "screen",
+                "B", "wait 2", "screen", "Start", "wait 2", "Down", "Down", "A", "wait 2", "screen", "wait 40", "A", "wait 3", "screen");
+
+            string[] screens = output.Split("== StageSection");
+            string time = screens[1].Substring(screens[1].IndexOf("TIME_HUD"), 12);
+            Assert.Contains("PAUSE_TITLE\n> RESUME\nRETRY\nEXIT", screens[2]);
+            Assert.DoesNotContain("TIME_HUD", screens[2]);
+            Assert.Contains(time, screens[3]);
+            Assert.DoesNotContain("PAUSE_TITLE", screens[3]);
+            Assert.Equal(5, screens.Length);
+            Assert.Contains("EXIT_STAGE_PROMPT\n[Yes]  No", screens[4]);
+            Assert.Contains("== MainMenuSection\nMAIN_MENU", screens[4]);
+        }
+
+        [Fact]
+        public void LeavingAStageWithAPositiveScoreSubmitsItToTheHighScores()
+        {
+            GameHarness.Run("screen");
+            GameManager.SetSetup(new ArcadeGameSetup(PlayerIndex.One));
+            GameManager.StartGame();
+            ArcadeGameData game = (ArcadeGameData)GameManager.CurrentGame;
+            game.LoadStage();
+            game.Update();
+            game.Stage.StartRound();
+            Target target = Spawn(game.Stage, 0, -6);
+            target.Break(target.Position + new Vector3(0.3f, 0, 0));
+            int before = GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime).Count;
+
+            game.FinishStage();
+
+            GameHighscore record = GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime).Single(r => r.Score == 1000);
+            Assert.Equal(before + 1, GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime).Count);
+            Assert.Equal("Player1", record.Gamer);
+            Assert.True(record.IsLocal);
+            GameManager.Clear();
         }
 
         static Stage NewRound()
