@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Storage;
@@ -23,15 +22,12 @@ namespace Quasar.GameUtils.Awards
 
         readonly List<string> ids = new List<string>();
         readonly Dictionary<string, int> targets = new Dictionary<string, int>();
-        readonly Dictionary<string, PlayerAwards> players = new Dictionary<string, PlayerAwards>();
+        readonly PlayerFiles<PlayerAwards> players = new PlayerFiles<PlayerAwards>("awards_", Read, Write);
 
-        class PlayerAwards
+        class PlayerAwards : PlayerFiles<PlayerAwards>.State
         {
-            public string Gamertag;
             public readonly Dictionary<string, int> Progress = new Dictionary<string, int>();
             public readonly HashSet<string> Unlocked = new HashSet<string>();
-            public bool Dirty;
-            public bool WritePosted;
         }
 
         AwardManager()
@@ -96,14 +92,7 @@ namespace Quasar.GameUtils.Awards
         /// <summary>Posts a queued write for every gamertag whose awards changed.</summary>
         public void Update()
         {
-            foreach (PlayerAwards state in players.Values)
-            {
-                if (!state.Dirty || state.WritePosted)
-                    continue;
-                state.Dirty = false;
-                state.WritePosted = true;
-                StorageManager.Instance.Post(Write, state, StorageManager.IOType.NonBlockingWrite, StorageManager.IOPriority.Low);
-            }
+            players.Update();
         }
 
         /// <summary>
@@ -144,34 +133,12 @@ namespace Quasar.GameUtils.Awards
 
         PlayerAwards StateFor(PlayerIndex player)
         {
-            string gamertag = Quasar.GameUtils.Player.Player.GetPlayerName(player);
-            PlayerAwards state;
-            if (!players.TryGetValue(gamertag, out state))
-            {
-                state = new PlayerAwards { Gamertag = gamertag };
-                players[gamertag] = state;
-                StorageManager.Instance.Exec(Read, state, StorageManager.IOType.BlockingRead);
-            }
-            return state;
+            return players.For(player);
         }
 
-        static string FileFor(PlayerAwards state)
+        static void Read(XElement root, PlayerAwards state)
         {
-            return StorageManager.PlayerFileName("awards_", state.Gamertag, ".xml");
-        }
-
-        static void Read(IsolatedStorageFile container, object data)
-        {
-            PlayerAwards state = (PlayerAwards)data;
-            if (container == null || !container.FileExists(FileFor(state)))
-                return;
-
-            XDocument doc;
-            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Open, FileAccess.Read))
-            {
-                doc = XDocument.Load(stream);
-            }
-            foreach (XElement award in doc.Root.Elements("Award"))
+            foreach (XElement award in root.Elements("Award"))
             {
                 string id = award.GetAttribute("id");
                 if (id.Length == 0)
@@ -183,13 +150,8 @@ namespace Quasar.GameUtils.Awards
             }
         }
 
-        static void Write(IsolatedStorageFile container, object data)
+        static XElement Write(PlayerAwards state)
         {
-            PlayerAwards state = (PlayerAwards)data;
-            state.WritePosted = false;
-            if (container == null)
-                return;
-
             XElement root = new XElement("Awards");
             root.SetAttribute("gamertag", state.Gamertag);
             HashSet<string> written = new HashSet<string>();
@@ -208,11 +170,7 @@ namespace Quasar.GameUtils.Awards
                     award.SetLongAttribute("progress", progress);
                 root.Add(award);
             }
-
-            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Create))
-            {
-                new XDocument(root).Save(stream);
-            }
+            return root;
         }
     }
 }

@@ -2,8 +2,6 @@
 // in storage.
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.IO.IsolatedStorage;
 using System.Text;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -20,7 +18,7 @@ namespace Quasar.GameUtils.Stats
     {
         static StatsManager instance;
 
-        readonly Dictionary<string, PlayerStats> players = new Dictionary<string, PlayerStats>();
+        readonly PlayerFiles<PlayerStats> players = new PlayerFiles<PlayerStats>("stats_", Read, Write);
 
         class Stat
         {
@@ -29,13 +27,10 @@ namespace Quasar.GameUtils.Stats
             public bool IsPair;
         }
 
-        class PlayerStats
+        class PlayerStats : PlayerFiles<PlayerStats>.State
         {
-            public string Gamertag;
             public readonly List<string> Keys = new List<string>();
             public readonly Dictionary<string, Stat> Values = new Dictionary<string, Stat>();
-            public bool Dirty;
-            public bool WritePosted;
         }
 
         public static StatsManager Instance
@@ -77,14 +72,7 @@ namespace Quasar.GameUtils.Stats
         /// <summary>Posts a queued write for every gamertag whose stats changed.</summary>
         public void Update()
         {
-            foreach (PlayerStats state in players.Values)
-            {
-                if (!state.Dirty || state.WritePosted)
-                    continue;
-                state.Dirty = false;
-                state.WritePosted = true;
-                StorageManager.Instance.Post(Write, state, StorageManager.IOType.NonBlockingWrite, StorageManager.IOPriority.Low);
-            }
+            players.Update();
         }
 
         /// <summary>
@@ -135,34 +123,12 @@ namespace Quasar.GameUtils.Stats
 
         PlayerStats StateFor(PlayerIndex player)
         {
-            string gamertag = Quasar.GameUtils.Player.Player.GetPlayerName(player);
-            PlayerStats state;
-            if (!players.TryGetValue(gamertag, out state))
-            {
-                state = new PlayerStats { Gamertag = gamertag };
-                players[gamertag] = state;
-                StorageManager.Instance.Exec(Read, state, StorageManager.IOType.BlockingRead);
-            }
-            return state;
+            return players.For(player);
         }
 
-        static string FileFor(PlayerStats state)
+        static void Read(XElement root, PlayerStats state)
         {
-            return StorageManager.PlayerFileName("stats_", state.Gamertag, ".xml");
-        }
-
-        static void Read(IsolatedStorageFile container, object data)
-        {
-            PlayerStats state = (PlayerStats)data;
-            if (container == null || !container.FileExists(FileFor(state)))
-                return;
-
-            XDocument doc;
-            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Open, FileAccess.Read))
-            {
-                doc = XDocument.Load(stream);
-            }
-            foreach (XElement element in doc.Root.Elements("Stat"))
+            foreach (XElement element in root.Elements("Stat"))
             {
                 string key = element.GetAttribute("id");
                 if (key.Length == 0 || state.Values.ContainsKey(key))
@@ -176,13 +142,8 @@ namespace Quasar.GameUtils.Stats
             }
         }
 
-        static void Write(IsolatedStorageFile container, object data)
+        static XElement Write(PlayerStats state)
         {
-            PlayerStats state = (PlayerStats)data;
-            state.WritePosted = false;
-            if (container == null)
-                return;
-
             XElement root = new XElement("Stats");
             root.SetAttribute("gamertag", state.Gamertag);
             foreach (string key in state.Keys)
@@ -195,11 +156,7 @@ namespace Quasar.GameUtils.Stats
                     element.SetLongAttribute("total", stat.Total);
                 root.Add(element);
             }
-
-            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Create))
-            {
-                new XDocument(root).Save(stream);
-            }
+            return root;
         }
     }
 }

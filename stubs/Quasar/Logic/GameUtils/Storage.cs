@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
 
 namespace Quasar.GameUtils.Storage
 {
@@ -100,19 +102,6 @@ namespace Quasar.GameUtils.Storage
                 SaveNow();
         }
 
-        /// <summary>A storage file name for one gamertag, e.g. ("awards_", "Player1", ".xml") → awards_Player1.xml.</summary>
-        internal static string PlayerFileName(string prefix, string gamertag, string extension)
-        {
-            char[] name = (gamertag ?? "").ToCharArray();
-            char[] invalid = Path.GetInvalidFileNameChars();
-            for (int i = 0; i < name.Length; i++)
-            {
-                if (Array.IndexOf(invalid, name[i]) >= 0)
-                    name[i] = '_';
-            }
-            return prefix + new string(name) + extension;
-        }
-
         void Run(StorageOperation operation, object data)
         {
             try
@@ -122,6 +111,95 @@ namespace Quasar.GameUtils.Storage
             catch (Exception e)
             {
                 Console.Error.WriteLine("storage: " + e.Message);
+            }
+        }
+    }
+
+    /// <summary>
+    /// State kept per gamertag in one XML storage file each (prefix + gamertag + ".xml"): read when
+    /// a player is first asked for, written through the queue after it changed.
+    /// </summary>
+    internal class PlayerFiles<T> where T : PlayerFiles<T>.State, new()
+    {
+        internal class State
+        {
+            public string Gamertag;
+            public bool Dirty;
+            public bool WritePosted;
+        }
+
+        readonly string prefix;
+        readonly Action<XElement, T> load;
+        readonly Func<T, XElement> save;
+        readonly Dictionary<string, T> players = new Dictionary<string, T>();
+
+        internal PlayerFiles(string prefix, Action<XElement, T> load, Func<T, XElement> save)
+        {
+            this.prefix = prefix;
+            this.load = load;
+            this.save = save;
+        }
+
+        internal T For(PlayerIndex player)
+        {
+            string gamertag = Quasar.GameUtils.Player.Player.GetPlayerName(player);
+            T state;
+            if (!players.TryGetValue(gamertag, out state))
+            {
+                state = new T { Gamertag = gamertag };
+                players[gamertag] = state;
+                StorageManager.Instance.Exec(Read, state, StorageManager.IOType.BlockingRead);
+            }
+            return state;
+        }
+
+        /// <summary>Posts a queued write for every gamertag whose state changed.</summary>
+        internal void Update()
+        {
+            foreach (T state in players.Values)
+            {
+                if (!state.Dirty || state.WritePosted)
+                    continue;
+                state.Dirty = false;
+                state.WritePosted = true;
+                StorageManager.Instance.Post(Write, state, StorageManager.IOType.NonBlockingWrite, StorageManager.IOPriority.Low);
+            }
+        }
+
+        /// <summary>The file of a gamertag, characters a file name cannot hold replaced by '_'.</summary>
+        string FileFor(T state)
+        {
+            char[] name = (state.Gamertag ?? "").ToCharArray();
+            char[] invalid = Path.GetInvalidFileNameChars();
+            for (int i = 0; i < name.Length; i++)
+            {
+                if (Array.IndexOf(invalid, name[i]) >= 0)
+                    name[i] = '_';
+            }
+            return prefix + new string(name) + ".xml";
+        }
+
+        void Read(IsolatedStorageFile container, object data)
+        {
+            T state = (T)data;
+            if (container == null || !container.FileExists(FileFor(state)))
+                return;
+            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Open, FileAccess.Read))
+            {
+                load(XDocument.Load(stream).Root, state);
+            }
+        }
+
+        void Write(IsolatedStorageFile container, object data)
+        {
+            T state = (T)data;
+            state.WritePosted = false;
+            if (container == null)
+                return;
+            XElement root = save(state);
+            using (Stream stream = container.OpenFile(FileFor(state), FileMode.Create))
+            {
+                new XDocument(root).Save(stream);
             }
         }
     }
