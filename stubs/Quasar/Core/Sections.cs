@@ -130,7 +130,7 @@ namespace Quasar.GameUtils.Sections
     }
 
     /// <summary>The console's score debugging overlay: never usable here.</summary>
-    public class XBLIGDebugScoreSection<T> : ExtraSection where T : Quasar.GameUtils.Scores.XBLIGHighscore
+    public class XBLIGDebugScoreSection<T> : ExtraSection where T : Quasar.GameUtils.Scores.XBLIGHighscore, new()
     {
         public XBLIGDebugScoreSection(Quasar.GameUtils.Scores.XBLIGScoreManager<T> manager) : base(Priority.Foreground) { }
 

@@ -9,7 +9,7 @@ using Quasar.Input;
 
 namespace Quasar.GameUtils.Template.Controls
 {
-    public class ProHighscores<T> : Control where T : XBLIGHighscore
+    public class ProHighscores<T> : Control where T : XBLIGHighscore, new()
     {
         public const int RowsInView = 15;
 

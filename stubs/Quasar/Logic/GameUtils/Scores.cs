@@ -214,7 +214,7 @@ namespace Quasar.GameUtils.Scores
     /// Ranks the records of its manager. Positions are zero-based. The sign-in stand-in has no
     /// friends, so a player's "friends" records are the player's own.
     /// </summary>
-    public class SimpleScoreOrganizer<T>
+    public class SimpleScoreOrganizer<T> where T : Highscore, new()
     {
         internal XBLIGScoreManager<T> Manager { get; set; }
 
@@ -230,7 +230,7 @@ namespace Quasar.GameUtils.Scores
             List<T> records = Manager.AggregateHighscores(period);
             for (int i = 0; i < records.Count; i++)
             {
-                if (XBLIGScoreManager<T>.AsHighscore(records[i]).CompareGamer(gamertag))
+                if (records[i].CompareGamer(gamertag))
                 {
                     position = (uint)i;
                     return records[i];
@@ -267,7 +267,7 @@ namespace Quasar.GameUtils.Scores
         List<T> OwnRecords(PlayerIndex player)
         {
             string gamertag = Quasar.GameUtils.Player.Player.GetPlayerName(player);
-            return Manager.AggregateHighscores(ScorePeriod.AllTime).FindAll(r => XBLIGScoreManager<T>.AsHighscore(r).CompareGamer(gamertag));
+            return Manager.AggregateHighscores(ScorePeriod.AllTime).FindAll(r => r.CompareGamer(gamertag));
         }
 
         static int CountBetter(List<T> records, long score)
@@ -290,7 +290,7 @@ namespace Quasar.GameUtils.Scores
     /// one process apart), one Encode() per line, and adds the valid records of the other files as
     /// non-local ones; Save writes that file too, so a game that ends still shares its last records.
     /// </summary>
-    public class XBLIGScoreManager<T>
+    public class XBLIGScoreManager<T> where T : Highscore, new()
     {
         const string FileName = "highscores.dat";
         const string PeersVariable = "FIRINGRANGE_PEERS";
@@ -317,11 +317,11 @@ namespace Quasar.GameUtils.Scores
         /// <summary>Adds a record; with notify, a new personal best of a signed-in player calls NotifyScores.</summary>
         public void AddScore(T score, bool notify)
         {
-            Highscore added = AsHighscore(score);
+            T added = score;
             bool best = true;
             foreach (T record in records)
             {
-                if (AsHighscore(record).CompareGamer(added.Gamer) && Comparer<T>.Default.Compare(score, record) >= 0)
+                if (record.CompareGamer(added.Gamer) && Comparer<T>.Default.Compare(score, record) >= 0)
                 {
                     best = false;
                     break;
@@ -346,7 +346,7 @@ namespace Quasar.GameUtils.Scores
         /// <summary>Adds a local record and announces it when it is the gamer's best.</summary>
         public void SetNewScore(T score)
         {
-            AsHighscore(score).IsLocal = true;
+            score.IsLocal = true;
             AddScore(score, true);
         }
 
@@ -373,7 +373,7 @@ namespace Quasar.GameUtils.Scores
             {
                 int days = period == ScorePeriod.Monthly ? 30 : period == ScorePeriod.Weekly ? 7 : 1;
                 DateTime since = DateTime.Now.AddDays(-days);
-                result = records.FindAll(r => AsHighscore(r).When >= since);
+                result = records.FindAll(r => r.When >= since);
             }
             result.Sort(Comparer<T>.Default);
             return result;
@@ -385,11 +385,6 @@ namespace Quasar.GameUtils.Scores
             StorageManager.Instance.Post(WriteRecords, null, StorageManager.IOType.BlockingWrite, StorageManager.IOPriority.Low);
             if (Enabled)
                 ExchangeWithPeers(false);
-        }
-
-        internal static Highscore AsHighscore(T record)
-        {
-            return (Highscore)(object)record;
         }
 
         internal static long ScoreOf(T record)
@@ -409,8 +404,8 @@ namespace Quasar.GameUtils.Scores
                 int count = reader.ReadInt32();
                 for (int i = 0; i < count; i++)
                 {
-                    T record = Activator.CreateInstance<T>();
-                    if (!AsHighscore(record).Read(reader))
+                    T record = new T();
+                    if (!record.Read(reader))
                         break;
                     records.Add(record);
                 }
@@ -422,13 +417,13 @@ namespace Quasar.GameUtils.Scores
             if (container == null)
                 return;
 
-            List<T> kept = records.FindAll(r => !AsHighscore(r).IsFake);
+            List<T> kept = records.FindAll(r => !r.IsFake);
             using (Stream stream = container.OpenFile(FileName, FileMode.Create))
             using (BinaryWriter writer = new BinaryWriter(stream, Encoding.UTF8))
             {
                 writer.Write(kept.Count);
                 foreach (T record in kept)
-                    AsHighscore(record).Write(writer);
+                    record.Write(writer);
             }
         }
 
@@ -446,9 +441,8 @@ namespace Quasar.GameUtils.Scores
                 List<string> lines = new List<string>();
                 foreach (T record in records)
                 {
-                    Highscore h = AsHighscore(record);
-                    if (h.IsLocal && !h.IsFake)
-                        lines.Add(h.Encode());
+                    if (record.IsLocal && !record.IsFake)
+                        lines.Add(record.Encode());
                 }
                 File.WriteAllLines(own, lines);
                 if (!receive)
@@ -470,11 +464,10 @@ namespace Quasar.GameUtils.Scores
 
         void TakePeerRecord(string line)
         {
-            T record = Activator.CreateInstance<T>();
-            Highscore h = AsHighscore(record);
-            if (!h.Decode(line.Trim()))
+            T record = new T();
+            if (!record.Decode(line.Trim()))
                 return;
-            h.IsLocal = false;
+            record.IsLocal = false;
 
             foreach (T held in records)
             {
