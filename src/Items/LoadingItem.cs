@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Language;
 using Quasar.Meshes.Text;
