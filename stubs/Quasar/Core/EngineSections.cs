@@ -53,18 +53,21 @@ namespace Quasar.GameUtils.Sections
             Text.Lines.Add((Page + 1) + "/" + Pages.Count);
         }
 
+        /// <summary>Turns to the page before (-1) or after (1), if there is one.</summary>
+        internal void Turn(int delta)
+        {
+            if (Page + delta < 0 || Page + delta >= Pages.Count)
+                return;
+            Page += delta;
+            Show();
+        }
+
         public override void MainLoop()
         {
-            if (InputManager.MenuLeftRepeat() && Page > 0)
-            {
-                Page--;
-                Show();
-            }
-            if (InputManager.MenuRightRepeat() && Page < Pages.Count - 1)
-            {
-                Page++;
-                Show();
-            }
+            if (InputManager.MenuLeftRepeat())
+                Turn(-1);
+            if (InputManager.MenuRightRepeat())
+                Turn(1);
             if (InputManager.MenuCancel())
                 BaseGame.Instance.NextGameSectionId = previousSectionId;
         }
@@ -148,16 +151,10 @@ namespace Quasar.GameUtils.Sections
 
         public override void MainLoop()
         {
-            if (InputManager.MenuUpRepeat() && Page > 0)
-            {
-                Page--;
-                Show();
-            }
-            if (InputManager.MenuDownRepeat() && Page < Pages.Count - 1)
-            {
-                Page++;
-                Show();
-            }
+            if (InputManager.MenuUpRepeat())
+                Turn(-1);
+            if (InputManager.MenuDownRepeat())
+                Turn(1);
             base.MainLoop();
         }
     }

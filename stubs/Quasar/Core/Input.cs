@@ -64,12 +64,10 @@ namespace Quasar.Input
             return down.Contains(b) && heldFrames.TryGetValue(b, out n) && n >= 30 && (n - 30) % 6 == 0;
         }
 
-        /// <summary>A d-pad direction, or the left stick past 0.5 that way (a new push counts as a press).</summary>
-        internal static bool Direction(string b, bool repeat)
+        /// <summary>A d-pad direction (repeating while held), or a new push of the left stick past 0.5 that way.</summary>
+        internal static bool Direction(string b)
         {
-            if (repeat ? Repeat(b) : Pressed(b))
-                return true;
-            return StickPast(b) && !lastStick.Contains(b);
+            return Repeat(b) || (StickPast(b) && !lastStick.Contains(b));
         }
 
         static readonly HashSet<string> lastStick = new HashSet<string>();
@@ -140,17 +138,13 @@ namespace Quasar.Input
         public static bool MenuSecondary() { return Press("X"); }
         public static bool MenuCancel() { return Press("B"); }
         public static bool MenuBack() { return Press("Back"); }
-        internal static bool MenuUp() { return Allowed() && ConsolePad.Direction("Up", false); }
-        internal static bool MenuDown() { return Allowed() && ConsolePad.Direction("Down", false); }
-        internal static bool MenuLeft() { return Allowed() && ConsolePad.Direction("Left", false); }
-        internal static bool MenuRight() { return Allowed() && ConsolePad.Direction("Right", false); }
         internal static bool MenuY() { return Press("Y"); }
         internal static bool MenuPrevPage() { return Press("LB"); }
         internal static bool MenuNextPage() { return Press("RB"); }
-        public static bool MenuLeftRepeat() { return Allowed() && ConsolePad.Direction("Left", true); }
-        public static bool MenuRightRepeat() { return Allowed() && ConsolePad.Direction("Right", true); }
-        public static bool MenuUpRepeat() { return Allowed() && ConsolePad.Direction("Up", true); }
-        public static bool MenuDownRepeat() { return Allowed() && ConsolePad.Direction("Down", true); }
+        public static bool MenuLeftRepeat() { return Allowed() && ConsolePad.Direction("Left"); }
+        public static bool MenuRightRepeat() { return Allowed() && ConsolePad.Direction("Right"); }
+        public static bool MenuUpRepeat() { return Allowed() && ConsolePad.Direction("Up"); }
+        public static bool MenuDownRepeat() { return Allowed() && ConsolePad.Direction("Down"); }
         public static bool MenuPrevPageRepeat() { return Allowed() && ConsolePad.Repeat("LB"); }
         public static bool MenuNextPageRepeat() { return Allowed() && ConsolePad.Repeat("RB"); }
 
