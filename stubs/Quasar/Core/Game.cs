@@ -97,11 +97,9 @@ namespace Quasar.GameUtils.Game
         internal bool Finished;
 
         public static BaseGame Instance { get { return instance; } }
-        internal string ContainerName { get; private set; }
 
         protected BaseGame(string containerName, bool flag)
         {
-            ContainerName = containerName;
         }
 
         internal static void SetInstance(BaseGame game) { instance = game; }
