@@ -138,10 +138,10 @@ namespace FiringRange.Tests
         }
 
         [Fact]
-        public void LoadSkipsUnknownNamesAndKeepsTheDefaultWhereNoCurrentIsSaved()
+        public void LoadSkipsUnknownNamesAndKeepsTheDefaultWhereNoKnownCurrentIsSaved()
         {
             Fresh("<Skins money=\"1234\"><Pistol current=\"Gold\"><Skin name=\"Gold\" /><Skin name=\"Diamond\" /></Pistol>" +
-                "<SMG><Skin name=\"Camo\" /></SMG></Skins>");
+                "<SMG current=\"Gone\"><Skin name=\"Camo\" /></SMG></Skins>");
 
             SkinManager skins = SkinManager.Instance;
             Assert.Equal(1234, skins.Money);
@@ -150,6 +150,15 @@ namespace FiringRange.Tests
             Assert.False(skins.GetSkin(Category.Pistol, "Camo").IsUnlocked);
             Assert.Equal("Standard", skins.GetCurrentSkin(Category.SMG).Name);
             Assert.True(skins.GetSkin(Category.SMG, "Camo").IsUnlocked);
+
+            // A category with no current skin, as one with no default has, is saved without one.
+            skins.SetCurrentSkin(Category.Target, null);
+            skins.IncMoney(1);
+            skins.Save(true);
+            System.Xml.Linq.XElement saved = System.Xml.Linq.XDocument.Parse(ReadSaved()).Root;
+            Assert.Equal("1235", saved.Attribute("money").Value);
+            Assert.Equal("Standard", saved.Element("SMG").Attribute("current").Value);
+            Assert.Null(saved.Element("Target").Attribute("current"));
         }
 
         [Fact]

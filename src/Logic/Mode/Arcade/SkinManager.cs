@@ -290,8 +290,8 @@ namespace FiringRange.Logic.Mode.Arcade
         skinCategory = ParseSkinCategory(xe.Name.LocalName);
         currSkins = new List<Skin>();
         skins.Add(skinCategory, currSkins);
-        // Stays null when a category has no default skin. saveData then throws, and the empty
-        // catch drops the whole save.
+        // Stays null when a category has no default skin. saveData then writes no current skin
+        // for it.
         currentSkin.Add(skinCategory, null);
 
         foreach (XElement xe2 in xe.Elements())
@@ -405,9 +405,10 @@ namespace FiringRange.Logic.Mode.Arcade
 
               if (xe.HasAttribute("current"))
               {
-                // A current name missing from the catalog sets that category's skin to null.
+                // A current name missing from the catalog keeps that category's skin as it was.
                 tmpSkin = GetSkin(skinCategory, xe.GetAttribute("current"));
-                SetCurrentSkin(skinCategory, tmpSkin);
+                if (tmpSkin != null)
+                  SetCurrentSkin(skinCategory, tmpSkin);
               }
 
               foreach (XElement xe2 in xe.Elements())
@@ -440,7 +441,8 @@ namespace FiringRange.Logic.Mode.Arcade
           XElement xe = new XElement(GetSkinCategoryText(pair.Key));
           // Every category is written even if nothing is unlocked, so the current choice persists.
           // Default skins are not marked unlocked, so they are never listed.
-          xe.SetAttribute("current", currentSkin[pair.Key].Name);
+          if (currentSkin[pair.Key] != null)
+            xe.SetAttribute("current", currentSkin[pair.Key].Name);
 
           foreach (Skin skin in pair.Value)
           {
@@ -466,6 +468,8 @@ namespace FiringRange.Logic.Mode.Arcade
       }
       catch
       {
+        // The storage manager reports the failed save.
+        throw;
       }
     }
 
