@@ -408,7 +408,10 @@ namespace FiringRange.Sections
       XACTJukebox.Instance.Stop();
 
       if (GameManager.CurrentGame != null)
+      {
         GameManager.CurrentGame.OnStageFinished -= OnStageFinished;
+        ((ArcadeGameData)GameManager.CurrentGame).OnRoundEnded -= OnRoundEnded;
+      }
 
       if (stageScene != null)
         stageScene.Dispose();

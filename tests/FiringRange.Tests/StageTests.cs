@@ -52,10 +52,7 @@ namespace FiringRange.Tests
         [Fact]
         public void LeavingAStageWithAPositiveScoreSubmitsItToTheHighScores()
         {
-            GameHarness.Run("screen");
-            GameManager.SetSetup(new ArcadeGameSetup(PlayerIndex.One));
-            GameManager.StartGame();
-            ArcadeGameData game = (ArcadeGameData)GameManager.CurrentGame;
+            ArcadeGameData game = StartedGame();
             game.LoadStage();
             game.Update();
             game.Stage.StartRound();
@@ -69,6 +66,33 @@ namespace FiringRange.Tests
             Assert.Equal(before + 1, GameScoreManager.Instance.AggregateHighscores(ScorePeriod.AllTime).Count);
             Assert.Equal("Player1", record.Gamer);
             Assert.True(record.IsLocal);
+            GameManager.Clear();
+        }
+
+        /// <summary>A game started from the main menu's setup, after the game itself has started.</summary>
+        static ArcadeGameData StartedGame()
+        {
+            GameHarness.Run("screen");
+            GameManager.SetSetup(new ArcadeGameSetup(PlayerIndex.One));
+            GameManager.StartGame();
+            return (ArcadeGameData)GameManager.CurrentGame;
+        }
+
+        [Fact]
+        public void ADisposedStageSectionNoLongerHearsTheRoundsOfItsGame()
+        {
+            ArcadeGameData game = StartedGame();
+            FiringRange.Logic.Others.StageLoader loader = new FiringRange.Logic.Others.StageLoader(null);
+            loader.startLoading();
+            loader.LoadedSection.Dispose();
+            loader.startLoading(); // a retry through the loading section
+
+            game.Update();
+            game.Stage.StartRound();
+            game.Stage.Timer.Clock(60);
+            game.Update();
+
+            Assert.Equal(StageState.RoundEnded, game.Stage.StageState);
             GameManager.Clear();
         }
 
