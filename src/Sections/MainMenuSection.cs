@@ -42,7 +42,7 @@ namespace FiringRange.Sections {
                 Layout.AddButton(buttonGroup, "Exit", LanguageExtender.Translate("EXIT_CAPS"), ExitButtonClick);
             Layout.AddControl(buttonGroup);
             ButtonInstructions instructions=new ButtonInstructions(Layout);
-            instructions.AddInstructions(InputManager.MenuInputCodes.Back, LanguageExtender.Translate("OK_CAPS"));
+            instructions.AddInstructions(InputManager.MenuInputCodes.Ok, LanguageExtender.Translate("OK_CAPS"));
             Layout.AddControl(instructions);
             Layout.OnCancel+=OnCancel;
         }
