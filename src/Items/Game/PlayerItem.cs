@@ -108,6 +108,10 @@ namespace FiringRange.Items.Game
             // stack meshes.
             hands.clearMeshes();
 
+            // The last round's shot sound is freed before its weapon's new one is made.
+            if (shotAudio != null)
+                shotAudio.Dispose();
+
             // Unknown weapon types fall through to the pistol setup.
             switch (player.Weapon.WeaponType)
             {
