@@ -54,6 +54,7 @@ namespace FiringRange.Template.Controls
 
             item.addMesh(hud);
             item.addMesh(enClarity);
+            item.addMesh(filterRect);
 
             // Rows are 24 units apart starting at y 185, so the fifteenth row sits at 185 - 24 *
             // 14 = -151.
