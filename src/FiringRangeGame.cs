@@ -114,14 +114,14 @@ namespace FiringRange
 
             #region Add extra sections
 
-            // Sections 2, 3, 6 and 10 are shown without the shared background; every other section
-            // gets it.
+            // Sections 2, 3, 6 and Playing are shown without the shared background; every other
+            // section gets it.
             switch (section.Id)
             {
                 case 2:
                 case 3:
                 case 6:
-                case 10:
+                case ExtendedGameState.Playing:
                     break;
                 default:
                     ((BaseGame)Engine.Game).AddExtraSection(BGSection.Instance);
@@ -133,9 +133,9 @@ namespace FiringRange
 
         protected override bool IsSignInSafe(Microsoft.Xna.Framework.PlayerIndex playerIndex, int state)
         {
-            // In states 10 and 11 a sign-in change is only accepted from a controller not taking
-            // part in the current game, and never when there is no current setup.
-            if (state == 10 || state == 11)
+            // In the Playing and Loading states a sign-in change is only accepted from a controller
+            // not taking part in the current game, and never when there is no current setup.
+            if (state == ExtendedGameState.Playing || state == ExtendedGameState.Loading)
             {
                 GameSetup setup = GameManager.CurrentSetup;
 
@@ -149,11 +149,11 @@ namespace FiringRange
         {
             switch (state)
             {
-                // States 2, 10 and 11 are treated as non-menu states; everything else counts as a
-                // menu.
+                // State 2, Playing and Loading are treated as non-menu states; everything else
+                // counts as a menu.
                 case 2:
-                case 10:
-                case 11:
+                case ExtendedGameState.Playing:
+                case ExtendedGameState.Loading:
                     return false;
             }
 
@@ -165,15 +165,15 @@ namespace FiringRange
             // Ids not handled here fall back to the base game's sections.
             switch (sectionId)
             {
-                case 0:
+                case ExtendedGameState.MainMenu:
                     return new MainMenuSection();
-                case 11:
+                case ExtendedGameState.Loading:
                     return new LoadingSection();
-                case 12:
+                case ExtendedGameState.Settings:
                     return new SettingsSection();
-                case 13:
+                case ExtendedGameState.Extras:
                     return new ExtrasSection();
-                case 16:
+                case ExtendedGameState.HighScores:
                     return new HighScoresSection();
             }
 

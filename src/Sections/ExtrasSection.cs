@@ -24,7 +24,7 @@ namespace FiringRange.Sections
     class ExtrasSection : Quasar.GameUtils.Sections.GUISection
     {
         public ExtrasSection()
-            : base((int)ExtendedGameState.Extras, new Layout("", LanguageManager.Texts["EXTRAS_TITLE"], ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Extras, new Layout("", LanguageManager.Texts["EXTRAS_TITLE"], ExtendedGameTemplate.Template))
         {
             // The five buttons share one group, so the group's cancel handler covers them all.
             Group mainMenuGroup = new Group(Layout);
@@ -81,7 +81,7 @@ namespace FiringRange.Sections
         /// </summary>
         void SettingsButtonClick(Button button, PlayerIndex whoPressed)
         {
-            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameState.Settings;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Settings;
         }
 
         public void AwardsButtonClick(Button button, PlayerIndex whoPressed)

@@ -26,7 +26,7 @@ namespace FiringRange.Sections
         StageLoader loader;
 
         public LoadingSection()
-            : base(11, new Layout("", "", Template.ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Loading, new Layout("", "", Template.ExtendedGameTemplate.Template))
         {
             loader = new StageLoader(Layout);
             // No confirmation is required, so the vibration cue in OnFinishLoad does not run.
@@ -41,7 +41,7 @@ namespace FiringRange.Sections
         {
             // Marks the loaded section as handed over so Dispose does not dispose it.
             accepted = true;
-            BaseGame.Instance.NextGameSection = (GameSection)loader.LoadedSection;
+            BaseGame.Instance.NextGameSection = loader.LoadedSection;
         }
 
         void OnLoadError()

@@ -14,7 +14,7 @@ namespace FiringRange.Sections
 {
 	/// <summary>
 	/// Settings screen reached from the pause menu; every way out goes through GoBack, which
-	/// applies and saves the selectors before switching to section 13.
+	/// applies and saves the selectors before switching to the extras section.
 	/// </summary>
 	class SettingsSection : GUISection
 	{
@@ -28,7 +28,7 @@ namespace FiringRange.Sections
 
 		public SettingsSection()
 			:
-			base(12, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], FiringRange.Template.ExtendedGameTemplate.Template))
+			base(ExtendedGameState.Settings, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], FiringRange.Template.ExtendedGameTemplate.Template))
 		{
 			Group g = new Group(Layout);
 			// This id selects the "MainMenuGroup" layout configuration and item styling registered
@@ -66,7 +66,7 @@ namespace FiringRange.Sections
 		private void OnGraphicsClick(Quasar.GUI.Controls.GroupControls.Button arg1, Microsoft.Xna.Framework.PlayerIndex arg2)
 		{
 			Apply();
-			Quasar.GameUtils.Game.BaseGame.Instance.NextGameSectionId = 20;
+			Quasar.GameUtils.Game.BaseGame.Instance.NextGameSectionId = ExtendedGameState.GraphicsSettings;
 		}
 
 		private void FillVibration()
@@ -190,7 +190,7 @@ namespace FiringRange.Sections
 		void GoBack()
 		{
 			Apply();
-			Quasar.GameUtils.Game.BaseGame.Instance.NextGameSectionId = 13;
+			Quasar.GameUtils.Game.BaseGame.Instance.NextGameSectionId = ExtendedGameState.Extras;
 		}
 
 		/// <summary>

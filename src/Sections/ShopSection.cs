@@ -16,7 +16,7 @@ using Quasar.Sounds;
 namespace FiringRange.Sections
 {
     /// <summary>
-    /// Shop screen; section id 21, and leaving always goes to section 0.
+    /// Shop screen (ExtendedGameState.Shop); leaving always goes to the main menu.
     /// </summary>
     class ShopSection:GUISection
     {
@@ -32,7 +32,7 @@ namespace FiringRange.Sections
 
 
         public ShopSection()
-            : base(21, new Layout("", LanguageManager.Texts["SHOP_TITLE"], ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Shop, new Layout("", LanguageManager.Texts["SHOP_TITLE"], ExtendedGameTemplate.Template))
         {
             Layout.OnCancel += LayoutCancel;
 
@@ -78,7 +78,7 @@ namespace FiringRange.Sections
         {
             // The section switch takes effect through NextGameSectionId when the game processes
             // it, not immediately.
-            FiringRangeGame.Instance.NextGameSectionId = 0;
+            FiringRangeGame.Instance.NextGameSectionId = ExtendedGameState.MainMenu;
         }
 
         public override void MainLoop()
