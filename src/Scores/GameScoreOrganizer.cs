@@ -20,7 +20,7 @@ namespace FiringRange.Scores {
                 PlatformInterface.Instance.SendToFriends(who, string.Format(LanguageManager.Texts["SCORE_NOTIFY_{0}_{1}"], GameMath.LongToString(topScore.Score), topScore.Level));
             else
                 PlatformInterface.Instance.SendToFriends(who, LanguageManager.Texts["SCORE_NOTIFY"]);
-            AwardManager.Instance.UnlockAward(who, "care_package");
+            AwardManager.Instance.UnlockAward(who, GameAwards.CarePackage);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace FiringRange.Sections
 
 
             foreach(var player in InputManager.PlayerIndices)
-                AwardManager.Instance.UnlockAward(player, "thanks_for_playing");
+                AwardManager.Instance.UnlockAward(player, GameAwards.ThanksForPlaying);
 
             // Called after every AddItem, so it runs with the full list of entries.
             OnChange();

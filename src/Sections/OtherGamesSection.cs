@@ -72,9 +72,8 @@ namespace FiringRange.Sections
             // only to the player who opened it.
             foreach (Microsoft.Xna.Framework.PlayerIndex playerIndex in Quasar.Input.InputManager.PlayerIndices)
             {
-                // Constructing the screen again calls UnlockAward again with the same "good_taste"
-                // id.
-                Quasar.GameUtils.Awards.AwardManager.Instance.UnlockAward(playerIndex, "good_taste");
+                // Constructing the screen again calls UnlockAward again with the same GoodTaste id.
+                Quasar.GameUtils.Awards.AwardManager.Instance.UnlockAward(playerIndex, GameAwards.GoodTaste);
             }
 
         }

@@ -233,7 +233,7 @@ namespace FiringRange.Template.Controls
 								if (completedCategory && categoryI == (int)currentCategory)
 								{
 									foreach (var i in InputManager.PlayerIndices)
-										AwardManager.Instance.UnlockAward(i, "show_me_the_money");
+										AwardManager.Instance.UnlockAward(i, GameAwards.ShowMeTheMoney);
 								}
 
 							}
@@ -241,7 +241,7 @@ namespace FiringRange.Template.Controls
 							if (goldFarmer)
 							{
 								foreach (var i in InputManager.PlayerIndices)
-									AwardManager.Instance.UnlockAward(i, "gold_farmer");
+									AwardManager.Instance.UnlockAward(i, GameAwards.GoldFarmer);
 							}
 	
 							InvokeEvent();
