@@ -23,9 +23,6 @@ namespace FiringRange.Logic
         /// </summary>
         public const int RoundDuration = 60 * 1000;
 
-        /// <summary>
-        /// Values used in places not included with this file.
-        /// </summary>
         public const float ApproachDistance = 7.5f;
 
         public const float MinSensitivity = 0.5f;

@@ -16,6 +16,7 @@ using Quasar.Particles;
 using Quasar.Shaders;
 using Quasar.Textures;
 using FiringRange.Items.Game;
+using FiringRange.Logic;
 using FiringRange.Logic.Stage;
 using FiringRange.Template;
 
@@ -192,7 +193,7 @@ namespace FiringRange.Scenes
         void stage_OnTargetBroken(Stage arg1, Target arg2, Vector3 arg3, bool bullseye)
         {
             targetAudio.Pan = getTargetPan(arg2);
-            targetAudio.Volume = GameMath.Clamp(0, 1, (arg2.Position.Z - -6) / -26f) * .5f + .5f;
+            targetAudio.Volume = GameMath.Clamp(0, 1, (arg2.Position.Z - GameGlobals.TargetDistance_Near) / -26f) * .5f + .5f;
             targetAudio.Start();
 
             targetBreakParticle.Burst(arg2.Position);
@@ -226,7 +227,7 @@ namespace FiringRange.Scenes
         /// </summary>
         float getTargetPan(Target t)
         {
-            return GameMath.Clamp(-1, 1, t.Position.X / 5.5f);
+            return GameMath.Clamp(-1, 1, t.Position.X / GameGlobals.MaxTargetXPos);
         }
 
         void OnTargetRemoved(Stage stage, Target target)

@@ -58,7 +58,7 @@ namespace FiringRange.Items.Game
 
             // Fading into the wall at the background
 
-            float attenuation = GameMath.Clamp(0, 1, (target.Position.Z - (-6f)) / (-20f));
+            float attenuation = GameMath.Clamp(0, 1, (target.Position.Z - GameGlobals.TargetDistance_Near) / (-20f));
             
             // Attenuation 0 at Z = -6 and 1 at Z = -26, so diffuse goes from 1 to 0.375 with
             // depth. For example, Z = -16 gives 0.5 and diffuse 0.6875.

@@ -169,14 +169,14 @@ namespace FiringRange.Logic.Stage {
                 rs.Y *= -1;
             this.rotateSpeed = rs;
             // Sensitivity is clamped to 0..1 and mapped to 0.5..2.5. The default of 0.2 gives 0.9.
-            float currentSensitivity = GameMath.Interpolate(0.5f, 2.5f, GameMath.Clamp(0, 1, sensitivity));
+            float currentSensitivity = GameMath.Interpolate(GameGlobals.MinSensitivity, GameGlobals.MaxSensitivity, GameMath.Clamp(0, 1, sensitivity));
             // Dividing by the zoom factor keeps on-screen turn speed about the same when zoomed.
             currentSensitivity /= isZoomed ? weapon.ZoomFactor : 1;
             yawPitch += new Vector2(-rotateSpeed.X,  rotateSpeed.Y) * currentSensitivity * stage.Timer.LastIntervalSeconds;
             // The base aim is clamped to ±0.85 rad yaw and ±0.25 rad pitch. Recoil and sway sit in
             // extraYawPitch on top, so they can go past these limits.
-            yawPitch.X = GameMath.Clamp(-0.85f, 0.85f, yawPitch.X);
-            yawPitch.Y = GameMath.Clamp(-0.25f, 0.25f, yawPitch.Y);
+            yawPitch.X = GameMath.Clamp(GameGlobals.MinXTurn, GameGlobals.MaxXTurn, yawPitch.X);
+            yawPitch.Y = GameMath.Clamp(GameGlobals.MinYTurn, GameGlobals.MaxYTurn, yawPitch.Y);
             this.currentShootOffset = GameMath.Damping(currentShootOffset, 0, 0.9f);
             this.extraYawPitch = new Vector2(0, currentShootOffset) + this.swayVector;
             weapon.Update();

@@ -31,7 +31,7 @@ namespace FiringRange.Logic.Stage
         /// <summary>
         /// Clamped at zero so it never goes negative after time runs out.
         /// </summary>
-        public int RoundTimeleft { get { return Math.Max(0, (int)(60000 - stage.Timer.TimeSince(roundStartTime))); } }
+        public int RoundTimeleft { get { return Math.Max(0, (int)(GameGlobals.RoundDuration - stage.Timer.TimeSince(roundStartTime))); } }
         public RoundDescription CurrentRoundDescription { get { return currentRoundDescription; } }
 
         #region Round variables
@@ -300,7 +300,7 @@ namespace FiringRange.Logic.Stage
                         if (removedTargets.Count > 0)
                             removedTargets.Dequeue();
 
-                        var progress = timeSinceRoundStart / 60000f;
+                        var progress = timeSinceRoundStart / (float)GameGlobals.RoundDuration;
                         
                         configs.Clear();
                         currentRoundDescription.GetPhases(configs, progress);
@@ -314,7 +314,7 @@ namespace FiringRange.Logic.Stage
                 }
                 // The end check is repeated on every update after 60 s, so EndRound runs again
                 // until the stage stops calling Update.
-                if (stage.Timer.TimeSince(roundStartTime) >= 60000)
+                if (stage.Timer.TimeSince(roundStartTime) >= GameGlobals.RoundDuration)
                     EndRound();
             }
         }
@@ -328,19 +328,19 @@ namespace FiringRange.Logic.Stage
 
             // Height and X range are shrunk by the radius so the whole target stays inside the
             // range bounds.
-            posVector.Y = GameMath.Random.NextFloat(0.2f + targetRadius, 2.6f - targetRadius);
+            posVector.Y = GameMath.Random.NextFloat(GameGlobals.MinTargetYPos + targetRadius, GameGlobals.MaxTargetYPos - targetRadius);
 
             float distance = 0;
             switch (tc.TargetDistance)
             {
                 case TargetDistance.Near:
-                    distance = -6;
+                    distance = GameGlobals.TargetDistance_Near;
                     break;
                 case TargetDistance.Medium:
-                    distance = -16;
+                    distance = GameGlobals.TargetDistance_Medium;
                     break;
                 case TargetDistance.Far:
-                    distance = -26;
+                    distance = GameGlobals.TargetDistance_Far;
                     break;
             }
 
@@ -349,21 +349,21 @@ namespace FiringRange.Logic.Stage
                 slot = slots.Pop();
 
             // Each slot pushes the target 0.15 further away, e.g. slot 2 at Near gives Z = -6.3.
-            distance -= .15f * slot;
+            distance -= GameGlobals.TargetSlotDistance * slot;
             posVector.Z = distance;
 
-            var posX = GameMath.Random.NextFloat(-5.5f + targetRadius, 5.5f - targetRadius);
+            var posX = GameMath.Random.NextFloat(GameGlobals.MinTargetXPos + targetRadius, GameGlobals.MaxTargetXPos - targetRadius);
 
             switch (tc.TargetType)
             {
                 case TargetTypes.Approaching:
                     // Speed is chosen so the target travels 7.5 units in its lifespan: 4000 ms
                     // gives 1.875 units/s.
-                    velocityVector.Z = 7.5f / (currentRoundDescription.TargetLifespan * .001f);
+                    velocityVector.Z = GameGlobals.ApproachDistance / (currentRoundDescription.TargetLifespan * .001f);
                     break;
 
                 case TargetTypes.Distancing:
-                    velocityVector.Z = -7.5f / (currentRoundDescription.TargetLifespan * .001f);
+                    velocityVector.Z = -GameGlobals.ApproachDistance / (currentRoundDescription.TargetLifespan * .001f);
                     break;
 
                 case TargetTypes.SideMovement:
@@ -371,7 +371,7 @@ namespace FiringRange.Logic.Stage
                     // The target always moves toward the far side from its start, at 25%–100% of
                     // the 5.5-unit half-width per lifespan.
                     velocityVector.X = ((posX > 0) ? -1 : 1) *
-                        (GameMath.Random.NextFloat(.25f, 1) * 5.5f / (currentRoundDescription.TargetLifespan * .001f));
+                        (GameMath.Random.NextFloat(.25f, 1) * GameGlobals.MaxTargetXPos / (currentRoundDescription.TargetLifespan * .001f));
 
                     break;
             }
@@ -392,7 +392,7 @@ namespace FiringRange.Logic.Stage
 
             // Base score goes from 500 to 1000 with pc and is rounded to steps of 50, e.g. pc 0.5
             // gives 750.
-            float sd = GameMath.Interpolate(500, 1000, pc);
+            float sd = GameMath.Interpolate(GameGlobals.Score_MinTargetScore, GameGlobals.Score_MaxTargetScore, pc);
 
             var bullsEyeScore = (int)Math.Round(Math.Round(sd / 50f) * 50);
             int comboMultiplier = 1;
@@ -447,7 +447,7 @@ namespace FiringRange.Logic.Stage
         private void stage_OnTargetTimeExceeded(Stage arg1, Target arg2)
         {
             targetsMissed++;
-            var penalty = 1000;
+            var penalty = GameGlobals.Score_TargetMissedPenalty;
             // A timed-out target costs 1000 points, but the score never goes below zero.
             roundScore = Math.Max(0, roundScore - penalty);
             stage.TargetScore(arg2, -penalty, 1);
