@@ -188,11 +188,10 @@ namespace FiringRange.Logic.Stage
 
         private RoundDescription GetRoundDescription(int currentRound)
         {
-            // Every six rounds the six-round layout repeats with a higher difficulty level dif.
-            var dif = currentRound / 6;
+            // Every six rounds the six-round layout repeats with a higher difficulty level.
+            var difficulty = currentRound / 6;
 
-            const int bullsEye = 1;
-            int simultaneousTargets = bullsEye, targetSpeed;
+            int simultaneousTargets = 1, targetLifespan;
 
             var weaponType = Weapon.WeaponTypes.Pistol;
             TargetConfiguration tc1, tc2, tc3;
@@ -249,14 +248,14 @@ namespace FiringRange.Logic.Stage
 
             // Target lifespan shrinks by 20% per cycle: 4000 ms, 3200, 2560. SMG rounds get 1.5
             // times that, e.g. 6000 ms in the first cycle.
-            targetSpeed = (int)(4000 * Math.Pow(0.8f, dif));
+            targetLifespan = (int)(4000 * Math.Pow(0.8f, difficulty));
             if (weaponType == Weapon.WeaponTypes.SMG)
-                targetSpeed = (int)(targetSpeed * 1.5f);
+                targetLifespan = (int)(targetLifespan * 1.5f);
 
             // The goal grows linearly: round 0 needs 5000, round 3 needs 20000.
             var targetScore = (currentRound + 1) * 5000;
 
-            var rd = new RoundDescription(weaponType, simultaneousTargets, targetSpeed, targetScore);
+            var rd = new RoundDescription(weaponType, simultaneousTargets, targetLifespan, targetScore);
             // Phases open at 0, about 1/3 and about 2/3 of the minute.
             rd.AddPhase(0f, tc1);
             rd.AddPhase(0.33f, tc2);
@@ -388,13 +387,13 @@ namespace FiringRange.Logic.Stage
             shotsFired++;
 
             // pc is the share of lifespan left when hit; faster hits give pc near 1.
-            var pc = 1 - (float)(stage.Timer.TotalTime - target.SpawnTime) / (float)target.Lifespan;      // pc = percentage of time left for target to hit
+            var pc = 1 - (float)(stage.Timer.TotalTime - target.SpawnTime) / target.Lifespan;      // pc = percentage of time left for target to hit
 
             // Base score goes from 500 to 1000 with pc and is rounded to steps of 50, e.g. pc 0.5
             // gives 750.
-            float sd = GameMath.Interpolate(GameGlobals.Score_MinTargetScore, GameGlobals.Score_MaxTargetScore, pc);
+            float timeScore = GameMath.Interpolate(GameGlobals.Score_MinTargetScore, GameGlobals.Score_MaxTargetScore, pc);
 
-            var bullsEyeScore = (int)Math.Round(Math.Round(sd / 50f) * 50);
+            var hitScore = (int)Math.Round(Math.Round(timeScore / 50f) * 50);
             int comboMultiplier = 1;
 
             if (isBullsEye)
@@ -414,12 +413,12 @@ namespace FiringRange.Logic.Stage
             // The combo is updated before the multiplier, so the first bullseye already doubles:
             // 750 becomes 1500.
             comboMultiplier = 1 + currentCombo;
-            stage.TargetScore(target, bullsEyeScore, comboMultiplier);
+            stage.TargetScore(target, hitScore, comboMultiplier);
 
-            bullsEyeScore *= comboMultiplier;
+            hitScore *= comboMultiplier;
 
             var lastRoundScore = roundScore;
-            roundScore += bullsEyeScore;
+            roundScore += hitScore;
 
             // The event fires only when this hit crosses the goal, not on later hits; a penalty
             // that drops the score below the goal allows it to fire again, this time with false.
@@ -444,16 +443,16 @@ namespace FiringRange.Logic.Stage
 
         bool firstTimeGoalAchieved = true;
 
-        private void stage_OnTargetTimeExceeded(Stage arg1, Target arg2)
+        private void stage_OnTargetTimeExceeded(Stage stage, Target target)
         {
             targetsMissed++;
             var penalty = GameGlobals.Score_TargetMissedPenalty;
             // A timed-out target costs 1000 points, but the score never goes below zero.
             roundScore = Math.Max(0, roundScore - penalty);
-            stage.TargetScore(arg2, -penalty, 1);
+            stage.TargetScore(target, -penalty, 1);
             removedTargets.Enqueue(stage.Timer.TotalTime);
             currentCombo = Math.Max(0, currentCombo - 1);
-            slots.Push(arg2.Slot);
+            slots.Push(target.Slot);
         }
     }
 }
