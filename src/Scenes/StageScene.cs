@@ -168,19 +168,19 @@ namespace FiringRange.Scenes
             XACTJukebox.Instance.StartSonglist("Game");
         }
 
-        void stage_OnRoundEnded(Stage obj)
+        void stage_OnRoundEnded(Stage stage)
         {
-            if (obj.TargetManager.RoundPassed)
+            if (stage.TargetManager.RoundPassed)
                 roundCompleteSound.Start();
             else
                 roundFailedSound.Start();
         }
 
-        void stage_OnRoundPrepared(Stage obj)
+        void stage_OnRoundPrepared(Stage stage)
         {
             // CurrentRound is zero-based, so round 0 gets the first-round voice and every later
             // round the next-round voice.
-            if (obj.TargetManager.CurrentRound > 0)
+            if (stage.TargetManager.CurrentRound > 0)
                 nextRoundSound.Start();
             else
                 firstRoundSound.Start();
@@ -190,13 +190,13 @@ namespace FiringRange.Scenes
         /// The break sound is panned by X and gets louder with depth: z = -6 gives 0.5, z = -32 or
         /// beyond gives 1.0, since the clamped ratio is scaled to 0.5 and offset by 0.5.
         /// </summary>
-        void stage_OnTargetBroken(Stage arg1, Target arg2, Vector3 arg3, bool bullseye)
+        void stage_OnTargetBroken(Stage stage, Target target, Vector3 hitPoint, bool bullseye)
         {
-            targetAudio.Pan = getTargetPan(arg2);
-            targetAudio.Volume = GameMath.Clamp(0, 1, (arg2.Position.Z - GameGlobals.TargetDistance_Near) / -26f) * .5f + .5f;
+            targetAudio.Pan = getTargetPan(target);
+            targetAudio.Volume = GameMath.Clamp(0, 1, (target.Position.Z - GameGlobals.TargetDistance_Near) / -26f) * .5f + .5f;
             targetAudio.Start();
 
-            targetBreakParticle.Burst(arg2.Position);
+            targetBreakParticle.Burst(target.Position);
 
             if (bullseye)
             {

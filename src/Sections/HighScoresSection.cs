@@ -34,7 +34,7 @@ namespace FiringRange.Sections {
         /// <summary>
         /// Both the list control and the layout can raise cancel. Each one routes to GoBack.
         /// </summary>
-        private void highScores_OnCancel(ProHighscores<GameHighscore> arg1, PlayerIndex arg2) {
+        private void highScores_OnCancel(ProHighscores<GameHighscore> highScores, PlayerIndex whoPressed) {
             GoBack();
         }
 

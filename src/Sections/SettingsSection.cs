@@ -63,7 +63,7 @@ namespace FiringRange.Sections
 
 
 
-		private void OnGraphicsClick(Quasar.GUI.Controls.GroupControls.Button arg1, Microsoft.Xna.Framework.PlayerIndex arg2)
+		private void OnGraphicsClick(Quasar.GUI.Controls.GroupControls.Button buttonPressed, Microsoft.Xna.Framework.PlayerIndex whoPressed)
 		{
 			Apply();
 			Quasar.GameUtils.Game.BaseGame.Instance.NextGameSectionId = ExtendedGameState.GraphicsSettings;

@@ -122,7 +122,7 @@ namespace FiringRange.Sections
       HUDScene.RoundEnded();
     }
 
-    void stage_OnGameFinished(FiringRange.Logic.Stage.Stage obj)
+    void stage_OnGameFinished(FiringRange.Logic.Stage.Stage stage)
     {
       XACTJukebox.Instance.Stop();
     }

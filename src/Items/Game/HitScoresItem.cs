@@ -45,7 +45,7 @@ namespace FiringRange.Items.Game {
             }
         }
 
-        private void stage_OnTargetScore(Logic.Stage.Stage arg1, Logic.Stage.Target target, int score, int multiplier) {
+        private void stage_OnTargetScore(Logic.Stage.Stage stage, Logic.Stage.Target target, int score, int multiplier) {
             TextData data=texts[nextText];
             for(int j=0; j<data.texts.Length; j++) {
                 TextMesh txt=data.texts[j];

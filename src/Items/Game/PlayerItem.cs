@@ -101,7 +101,7 @@ namespace FiringRange.Items.Game
             Stage_OnRoundPrepared(player.Stage);
         }
 
-        void Stage_OnRoundPrepared(Stage obj)
+        void Stage_OnRoundPrepared(Stage stage)
         {
             string gunName = "";
             // Meshes are cleared first because this runs again each round and would otherwise
@@ -199,10 +199,10 @@ namespace FiringRange.Items.Game
             gun.Mesh.FirstMaterial.Shininess = 16;
         }
 
-        void CurrentWeapon_OnWeaponShoot(Weapon obj)
+        void CurrentWeapon_OnWeaponShoot(Weapon weapon)
         {
             // An empty magazine plays only the click, with no flash, recoil or shell.
-            if (obj.RemainingBullets > 0)
+            if (weapon.RemainingBullets > 0)
             {
                 shotAudio.Start();
                 // Random pitch so repeated shots don't sound identical; the shot range is -0.1 to
@@ -226,7 +226,7 @@ namespace FiringRange.Items.Game
             }
         }
 
-        void CurrentWeapon_OnWeaponReload(Weapon obj)
+        void CurrentWeapon_OnWeaponReload(Weapon weapon)
         {
             reloadAudio.Start();
         }

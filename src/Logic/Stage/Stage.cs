@@ -235,11 +235,11 @@ namespace FiringRange.Logic.Stage
         }
 
 
-        void targets_OnItemRemoved(Target obj)
+        void targets_OnItemRemoved(Target target)
         {
 
             if (OnTargetRemoved != null)
-                OnTargetRemoved(this,obj);
+                OnTargetRemoved(this,target);
         }
 
         public void ShotMissed()

@@ -107,7 +107,7 @@ namespace FiringRange.Items.Game.HUD
         /// Only raises the reload prompt; DoUpdate clears it once bullets return or a reload
         /// starts.
         /// </summary>
-        private void CurrentWeapon_OnWeaponShoot(Weapon obj)
+        private void CurrentWeapon_OnWeaponShoot(Weapon weapon)
         {
             if (stage.Player.Weapon.RemainingBullets <= 0)
             {

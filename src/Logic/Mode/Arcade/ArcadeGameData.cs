@@ -64,17 +64,17 @@ namespace FiringRange.Logic.Mode.Arcade
         /// <summary>
         /// Multiplier limits differ per weapon: pistol 15, assault rifle 20, SMG 10.
         /// </summary>
-        void stage_OnTargetScore(Stage.Stage arg1, Target arg2, int score, int multiplier)
+        void stage_OnTargetScore(Stage.Stage stage, Target target, int score, int multiplier)
         {
-            if (multiplier >= 15 && arg1.Player.Weapon.WeaponType == Weapon.WeaponTypes.Pistol)
+            if (multiplier >= 15 && stage.Player.Weapon.WeaponType == Weapon.WeaponTypes.Pistol)
             {
                 AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.SteadyAim);
             }
-            if (multiplier >= 20 && arg1.Player.Weapon.WeaponType == Weapon.WeaponTypes.AssaultRifle)
+            if (multiplier >= 20 && stage.Player.Weapon.WeaponType == Weapon.WeaponTypes.AssaultRifle)
             {
                 AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Scout);
             }
-            if (multiplier >= 10 && arg1.Player.Weapon.WeaponType == Weapon.WeaponTypes.SMG)
+            if (multiplier >= 10 && stage.Player.Weapon.WeaponType == Weapon.WeaponTypes.SMG)
             {
                 AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Quickdraw);
             }
@@ -85,13 +85,13 @@ namespace FiringRange.Logic.Mode.Arcade
         /// </summary>
         long goalAchievedTime = 0;
         int totalTargetsMissed = 0;
-        void stage_OnTargetTimeExceeded(Stage.Stage arg1, Target arg2)
+        void stage_OnTargetTimeExceeded(Stage.Stage stage, Target target)
         {
             totalTargetsMissed++;
         }
 
         int totalMissedShots = 0;
-        void stage_OnShotMissed(Stage.Stage obj)
+        void stage_OnShotMissed(Stage.Stage stage)
         {
             totalMissedShots++;
         }
@@ -101,17 +101,17 @@ namespace FiringRange.Logic.Mode.Arcade
             goalAchievedTime = Stage.Timer.TotalTime;
         }
 
-        void Weapon_OnWeaponReload(Weapon obj)
+        void Weapon_OnWeaponReload(Weapon weapon)
         {
             AwardManager.Instance.IncAwardProgress(persistentData.Setup.PlayerIndex, GameAwards.ObsessiveCompulsive);
         }
 
-        void stage_OnTargetBroken(Stage.Stage arg1, Target arg2, Vector3 arg3, bool arg4)
+        void stage_OnTargetBroken(Stage.Stage stage, Target target, Vector3 hitPoint, bool bullseye)
         {
             AwardManager.Instance.IncAwardProgress(persistentData.Setup.PlayerIndex, GameAwards.Lumberjack);
         }
 
-        void Weapon_OnWeaponShoot(Weapon obj)
+        void Weapon_OnWeaponShoot(Weapon weapon)
         {
             AwardManager.Instance.IncAwardProgress(persistentData.Setup.PlayerIndex, GameAwards.WarBeast);
         }
@@ -120,51 +120,51 @@ namespace FiringRange.Logic.Mode.Arcade
         /// Records one round's stats; TargetManager counts are added to the totals and MaxCombo is
         /// overwritten.
         /// </summary>
-        void stage_OnRoundEnded(Stage.Stage obj)
+        void stage_OnRoundEnded(Stage.Stage stage)
         {
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PlayTime, obj.Timer.TimeSince(obj.TargetManager.RoundStartTime));
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PlayTime, stage.Timer.TimeSince(stage.TargetManager.RoundStartTime));
             StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PlayedRounds);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalShots, obj.TargetManager.ShotsFired);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalMisses, obj.TargetManager.ShotsMissed);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TargetsHit, obj.TargetManager.TargetsHit);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TargetsMissed, obj.TargetManager.TargetsMissed);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.BullseyeHits, obj.TargetManager.BullseyeHits);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalReloads, obj.Player.Weapon.Reloads);
-            StatsManager.Instance.SetStatProgress(persistentData.Setup.PlayerIndex, GameStats.MaxCombo, obj.TargetManager.MaxCombo);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalShots, stage.TargetManager.ShotsFired);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalMisses, stage.TargetManager.ShotsMissed);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TargetsHit, stage.TargetManager.TargetsHit);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TargetsMissed, stage.TargetManager.TargetsMissed);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.BullseyeHits, stage.TargetManager.BullseyeHits);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.TotalReloads, stage.Player.Weapon.Reloads);
+            StatsManager.Instance.SetStatProgress(persistentData.Setup.PlayerIndex, GameStats.MaxCombo, stage.TargetManager.MaxCombo);
             // Accuracy is given as a hit/shot pair, e.g. 30 hits of 40 shots adds 30 and 40.
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.Accuracy, obj.TargetManager.TargetsHit, obj.TargetManager.ShotsFired);
-            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.BullseyeAccuracy, obj.TargetManager.BullseyeHits, obj.TargetManager.ShotsFired);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.Accuracy, stage.TargetManager.TargetsHit, stage.TargetManager.ShotsFired);
+            StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.BullseyeAccuracy, stage.TargetManager.BullseyeHits, stage.TargetManager.ShotsFired);
 
             // Each bullseye hit this round adds one unit of money.
-            SkinManager.Instance.IncMoney(obj.TargetManager.BullseyeHits);
+            SkinManager.Instance.IncMoney(stage.TargetManager.BullseyeHits);
 
             // Per-weapon stats use the weapon held at round end.
-            switch (obj.Player.Weapon.WeaponType)
+            switch (stage.Player.Weapon.WeaponType)
             {
                 case Weapon.WeaponTypes.AssaultRifle:
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleShots, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleMisses, obj.TargetManager.ShotsMissed);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleReloads, obj.Player.Weapon.Reloads);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleAccuracy, obj.TargetManager.TargetsHit, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleBullseyeAccuracy, obj.TargetManager.BullseyeHits, obj.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleShots, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleMisses, stage.TargetManager.ShotsMissed);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleReloads, stage.Player.Weapon.Reloads);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleAccuracy, stage.TargetManager.TargetsHit, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.AssaultRifleBullseyeAccuracy, stage.TargetManager.BullseyeHits, stage.TargetManager.ShotsFired);
                     break;
                 case Weapon.WeaponTypes.Pistol:
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolShots, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolMisses, obj.TargetManager.ShotsMissed);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolReloads, obj.Player.Weapon.Reloads);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolAccuracy, obj.TargetManager.TargetsHit, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolBullseyeAccuracy, obj.TargetManager.BullseyeHits, obj.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolShots, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolMisses, stage.TargetManager.ShotsMissed);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolReloads, stage.Player.Weapon.Reloads);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolAccuracy, stage.TargetManager.TargetsHit, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.PistolBullseyeAccuracy, stage.TargetManager.BullseyeHits, stage.TargetManager.ShotsFired);
                     break;
                 case Weapon.WeaponTypes.SMG:
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGShots, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGMisses, obj.TargetManager.ShotsMissed);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGReloads, obj.Player.Weapon.Reloads);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGAccuracy, obj.TargetManager.TargetsHit, obj.TargetManager.ShotsFired);
-                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGBullseyeAccuracy, obj.TargetManager.BullseyeHits, obj.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGShots, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGMisses, stage.TargetManager.ShotsMissed);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGReloads, stage.Player.Weapon.Reloads);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGAccuracy, stage.TargetManager.TargetsHit, stage.TargetManager.ShotsFired);
+                    StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.SMGBullseyeAccuracy, stage.TargetManager.BullseyeHits, stage.TargetManager.ShotsFired);
                     break;
             }
 
-            if (obj.TargetManager.RoundPassed)
+            if (stage.TargetManager.RoundPassed)
             {
                 StatsManager.Instance.IncStatProgress(persistentData.Setup.PlayerIndex, GameStats.WonRounds);
                 AwardManager.Instance.IncAwardProgress(persistentData.Setup.PlayerIndex, GameAwards.Veteran);
@@ -173,13 +173,13 @@ namespace FiringRange.Logic.Mode.Arcade
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.SoClose);
                 }
-                if (obj.TargetManager.ShotsFired >= 250)
+                if (stage.TargetManager.ShotsFired >= 250)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.SweatingBullets);
                 }
                 // totalMissedShots and totalTargetsMissed are kept across rounds, so these awards
                 // need no misses at all up to and through round 8.
-                if (obj.TargetManager.CurrentRound == 8)
+                if (stage.TargetManager.CurrentRound == 8)
                 {
                     if (totalMissedShots == 0)
                     {
@@ -193,32 +193,32 @@ namespace FiringRange.Logic.Mode.Arcade
 
                 // hasZoomed is never reset, so Blindfire needs no zoom from the start of the game
                 // through round 2.
-                if (obj.TargetManager.CurrentRound == 2 && !hasZoomed)
+                if (stage.TargetManager.CurrentRound == 2 && !hasZoomed)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Blindfire);
                 }
-                if (obj.TargetManager.CurrentRound == 24)
+                if (stage.TargetManager.CurrentRound == 24)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Captain);
                 }
-                if (obj.TargetManager.CurrentRound == 19)
+                if (stage.TargetManager.CurrentRound == 19)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Lieutenant);
                 }
-                if (obj.TargetManager.CurrentRound == 9)
+                if (stage.TargetManager.CurrentRound == 9)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Recruit);
                 }
 
                 // Marksman: past round 5, assault rifle, and no target missed this round.
-                if (obj.TargetManager.CurrentRound > 5 && obj.Player.Weapon.WeaponType == Weapon.WeaponTypes.AssaultRifle && obj.TargetManager.TargetsMissed == 0)
+                if (stage.TargetManager.CurrentRound > 5 && stage.Player.Weapon.WeaponType == Weapon.WeaponTypes.AssaultRifle && stage.TargetManager.TargetsMissed == 0)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.Marksman);
                 }
 
                 // Also true when no target was hit, since both counts are then 0.
-                if (obj.Player.Weapon.WeaponType == Weapon.WeaponTypes.SMG &&
-                    obj.TargetManager.BullseyeHits == obj.TargetManager.TargetsHit)
+                if (stage.Player.Weapon.WeaponType == Weapon.WeaponTypes.SMG &&
+                    stage.TargetManager.BullseyeHits == stage.TargetManager.TargetsHit)
                 {
                     AwardManager.Instance.UnlockAward(persistentData.Setup.PlayerIndex, GameAwards.SilentKiller);
                 }
