@@ -56,52 +56,52 @@ namespace FiringRange.Items.Game.HUD
 
             LayoutData totalInside;
             Layout2D.InsideBorderLayout(allRect, 15f, out totalInside);
-            LayoutData roundTextData, weaponData;
-            Layout2D.VerticalFloatFixedLayout(totalInside, 40f, 0, out roundTextData, out weaponData);
-            LayoutData weaponAndGoal;
-            Layout2D.InsideBorderLayout(weaponData, 15f, out weaponAndGoal);
-            LayoutData weaponTextData, goalTextData;
-            Layout2D.VerticalFixedFloatLayout(weaponAndGoal, 80f, 0, out weaponTextData, out goalTextData);
-            LayoutData weaponTextTxt1;
-            // Both boxes come from goalTextData, split into two columns with a 20-unit gap. Column
+            LayoutData buttonsData, contentData;
+            Layout2D.VerticalFloatFixedLayout(totalInside, 40f, 0, out buttonsData, out contentData);
+            LayoutData contentInside;
+            Layout2D.InsideBorderLayout(contentData, 15f, out contentInside);
+            LayoutData roundTextData, boxesData;
+            Layout2D.VerticalFixedFloatLayout(contentInside, 80f, 0, out roundTextData, out boxesData);
+            LayoutData weaponBoxData;
+            // Both boxes come from boxesData, split into two columns with a 20-unit gap. Column
             // 0 holds the weapon and column 1 holds the goal.
-            Layout2D.GridLayout(goalTextData, 2, 1, 20f, 0, out weaponTextTxt1);
-            LayoutData goalTextTxt1;
-            Layout2D.GridLayout(goalTextData, 2, 1, 20f, 1, out goalTextTxt1);
+            Layout2D.GridLayout(boxesData, 2, 1, 20f, 0, out weaponBoxData);
+            LayoutData goalBoxData;
+            Layout2D.GridLayout(boxesData, 2, 1, 20f, 1, out goalBoxData);
 
             // Both boxes keep a 1.5 aspect ratio, so they may not fill their grid cells.
-            Layout2D.KeepAspectRatio(weaponTextTxt1, 1.5f, out weaponTextTxt1);
-            Layout2D.KeepAspectRatio(goalTextTxt1, 1.5f, out goalTextTxt1);
+            Layout2D.KeepAspectRatio(weaponBoxData, 1.5f, out weaponBoxData);
+            Layout2D.KeepAspectRatio(goalBoxData, 1.5f, out goalBoxData);
 
-            LayoutData weaponTextTxtInside1, goalTextTxtInside1;
-            Layout2D.InsideBorderLayout(weaponTextTxt1, 15f, out weaponTextTxtInside1);
-            Layout2D.InsideBorderLayout(goalTextTxt1, 15f, out goalTextTxtInside1);
+            LayoutData weaponBoxInside, goalBoxInside;
+            Layout2D.InsideBorderLayout(weaponBoxData, 15f, out weaponBoxInside);
+            Layout2D.InsideBorderLayout(goalBoxData, 15f, out goalBoxInside);
 
-            LayoutData weaponTitleData, weaponTextData2, goalTextText;
-            Layout2D.VerticalFixedFloatLayout(weaponTextTxtInside1, 60, 0, out weaponTitleData, out weaponTextData2);
-            LayoutData goalText;
-            Layout2D.VerticalFixedFloatLayout(goalTextTxtInside1, 60, 0, out goalTextText, out goalText);
+            LayoutData weaponTitleData, weaponAreaData, goalTitleData;
+            Layout2D.VerticalFixedFloatLayout(weaponBoxInside, 60, 0, out weaponTitleData, out weaponAreaData);
+            LayoutData goalScoreData;
+            Layout2D.VerticalFixedFloatLayout(goalBoxInside, 60, 0, out goalTitleData, out goalScoreData);
             LayoutData weaponImgData;
-            Layout2D.InsideBorderLayout(weaponTextData2, 15, out weaponImgData);
-            Layout2D.InsideHorizontalBorderLayout(goalText, 10, out goalText);
-            Layout2D.InsideHorizontalBorderLayout(roundTextData, 10, out roundTextData);
+            Layout2D.InsideBorderLayout(weaponAreaData, 15, out weaponImgData);
+            Layout2D.InsideHorizontalBorderLayout(goalScoreData, 10, out goalScoreData);
+            Layout2D.InsideHorizontalBorderLayout(buttonsData, 10, out buttonsData);
 
             //Create columns
 
-            var roundTitleMesh = new HUDDetailRectangle(weaponData);
-            this.addMesh(roundTitleMesh);
+            var contentMesh = new HUDDetailRectangle(contentData);
+            this.addMesh(contentMesh);
 
-            var weaponTextTxt1M = new HUDDetailRectangle(weaponTextTxt1);
-            this.addMesh(weaponTextTxt1M);
+            var weaponBoxMesh = new HUDDetailRectangle(weaponBoxData);
+            this.addMesh(weaponBoxMesh);
 
-            var goalTextTxt1M = new HUDDetailRectangle(goalTextTxt1);
-            this.addMesh(goalTextTxt1M);
+            var goalBoxMesh = new HUDDetailRectangle(goalBoxData);
+            this.addMesh(goalBoxMesh);
 
             //Create text stuff
 
             roundText = new TextBoxMesh(
                 GameTemplate.TitleFont,
-                new TextBoxDrawProperties(HorizontalAlignment.Center, weaponTextData, 1, VerticalAlignment.Center), 
+                new TextBoxDrawProperties(HorizontalAlignment.Center, roundTextData, 1, VerticalAlignment.Center), 
                 50, 
                 true);
             // Placeholder only. Show rewrites this text with the translated word and the round
@@ -119,7 +119,7 @@ namespace FiringRange.Items.Game.HUD
 
             var goalScoreText = new TextBoxMesh(
                 GameTemplate.TitleFont,
-                new TextBoxDrawProperties(HorizontalAlignment.Center, goalTextText, 0.8f, VerticalAlignment.Center),
+                new TextBoxDrawProperties(HorizontalAlignment.Center, goalTitleData, 0.8f, VerticalAlignment.Center),
                 100,
                 false);
             goalScoreText.Text = "GOAL_SCORE".Translate();
@@ -127,14 +127,14 @@ namespace FiringRange.Items.Game.HUD
 
             goalScore = new TextBoxMesh(
                 GameTemplate.TitleFont,
-                new TextBoxDrawProperties(HorizontalAlignment.Right, goalText, 1, VerticalAlignment.Center),
+                new TextBoxDrawProperties(HorizontalAlignment.Right, goalScoreData, 1, VerticalAlignment.Center),
                 40,
                 true);
             this.addMesh(goalScore);
 
             var buttonText = new TextBoxMesh(
                 GameTemplate.StandardFont, 
-                new TextBoxDrawProperties(HorizontalAlignment.Right, roundTextData, 1, VerticalAlignment.Center),
+                new TextBoxDrawProperties(HorizontalAlignment.Right, buttonsData, 1, VerticalAlignment.Center),
                 50, 
                 false);
             // Built once, here. The glyph reflects the Accept input at construction time.
