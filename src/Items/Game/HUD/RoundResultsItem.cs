@@ -68,211 +68,208 @@ namespace FiringRange.Items.Game.HUD {
             LayoutData main;            
             Layout2D.InsideBorderLayout(root, margin, out main);
             
-            const float roundTextHeight = 40f;
+            const float buttonBarHeight = 40f;
             
-            LayoutData roundBar;
-            LayoutData others;
-            // The top 40 units form the round bar, which shares space between the round title and
-            // the button hint; the rest holds the stats and ranks.
-            Layout2D.VerticalFloatFixedLayout(main, (int)roundTextHeight, 0, out roundBar, out others);
-            LayoutData others2;
-            Layout2D.InsideBorderLayout(others, margin, out others2);
+            LayoutData buttonBar;
+            LayoutData content;
+            // A 40-unit bar holds the button hint; the rest holds the round title, the scores, the
+            // stats and the ranks.
+            Layout2D.VerticalFloatFixedLayout(main, buttonBarHeight, 0, out buttonBar, out content);
+            LayoutData contentInside;
+            Layout2D.InsideBorderLayout(content, margin, out contentInside);
             
-            const float scoreTextHeight = 80f;
+            const float roundTitleHeight = 80f;
             
-            LayoutData scores0;
-            LayoutData scores1;
-            // The top 80 units of the inner area are taken by the round title; scores1 is then
-            // split into two side-by-side cells.
-            Layout2D.VerticalFixedFloatLayout(others2, (int)scoreTextHeight, 0, out scores0, out scores1);
+            LayoutData roundTitle;
+            LayoutData cells;
+            // The top 80 units of the inner area are taken by the round title; the cells below are
+            // the scores on the left and the stats on the right.
+            Layout2D.VerticalFixedFloatLayout(contentInside, roundTitleHeight, 0, out roundTitle, out cells);
             
             //Has only 2 cells
-            LayoutData scores0_grid;
-            // Both grid cells are cut from scores1. scores0 is already used by the round title, so
-            // the names of these two cells don't match the rows they came from.
-            Layout2D.GridLayout(scores1, 2, 1, 20f, 0, out scores0_grid);
-            LayoutData scores1_grid;
-            Layout2D.GridLayout(scores1, 2, 1, 20f, 1, out scores1_grid);
+            LayoutData scoresCell;
+            Layout2D.GridLayout(cells, 2, 1, 20f, 0, out scoresCell);
+            LayoutData statsCell;
+            Layout2D.GridLayout(cells, 2, 1, 20f, 1, out statsCell);
             
-            LayoutData stats;
-            Layout2D.InsideBorderLayout(scores0_grid, margin, out stats);
+            LayoutData scores;
+            Layout2D.InsideBorderLayout(scoresCell, margin, out scores);
             // The horizontal inset is applied to the already inset rectangle, so the score column
             // loses the margin plus 10 more on each side.
-            Layout2D.InsideHorizontalBorderLayout(stats, 10, out stats);
-            LayoutData stats0;
-            Layout2D.GridLayout(stats, 1, 3, 5f, 0, out stats0);
-            LayoutData stats1;
-            Layout2D.GridLayout(stats, 1, 3, 5f, 1, out stats1);
-            LayoutData stats2;
-            Layout2D.GridLayout(stats, 1, 3, 5f, 2, out stats2);
+            Layout2D.InsideHorizontalBorderLayout(scores, 10, out scores);
+            LayoutData scores0;
+            Layout2D.GridLayout(scores, 1, 3, 5f, 0, out scores0);
+            LayoutData scores1;
+            Layout2D.GridLayout(scores, 1, 3, 5f, 1, out scores1);
+            LayoutData scores2;
+            Layout2D.GridLayout(scores, 1, 3, 5f, 2, out scores2);
            
-            LayoutData stats0_label;
-            LayoutData stats0_value;
+            LayoutData scores0_label;
+            LayoutData scores0_value;
             // Each score row gets a fixed 30-unit label band at the top, with the value filling
             // the rest below a 2-unit gap.
-            Layout2D.VerticalFixedFloatLayout(stats0, 30f, 2f, out stats0_label, out stats0_value);
-            LayoutData stats1_label;
-            LayoutData stats1_value;
-            Layout2D.VerticalFixedFloatLayout(stats1, 30f, 2f, out stats1_label, out stats1_value);
-            LayoutData stats2_label;
-            LayoutData stats2_value;
-            Layout2D.VerticalFixedFloatLayout(stats2, 30f, 2f, out stats2_label, out stats2_value);
+            Layout2D.VerticalFixedFloatLayout(scores0, 30f, 2f, out scores0_label, out scores0_value);
+            LayoutData scores1_label;
+            LayoutData scores1_value;
+            Layout2D.VerticalFixedFloatLayout(scores1, 30f, 2f, out scores1_label, out scores1_value);
+            LayoutData scores2_label;
+            LayoutData scores2_value;
+            Layout2D.VerticalFixedFloatLayout(scores2, 30f, 2f, out scores2_label, out scores2_value);
             
-            //ranks
+            //stats and ranks
+            LayoutData stats;
             LayoutData ranks;
-            LayoutData ranks_scores;
             // A fixed 50-unit strip at the bottom of the right cell holds the world and friends
-            // rank rows. The float part above it holds the seven stat rows, so the names "ranks"
-            // and "ranks_scores" point the other way round from their contents.
-            Layout2D.VerticalFloatFixedLayout(scores1_grid, 50, 5, out ranks_scores, out ranks);
+            // rank rows. The float part above it holds the seven stat rows.
+            Layout2D.VerticalFloatFixedLayout(statsCell, 50, 5, out ranks, out stats);
             
-            LayoutData ranks_container;
-            Layout2D.InsideBorderLayout(ranks, 8, out ranks_container);
-            Layout2D.InsideHorizontalBorderLayout(ranks_container, 12, out ranks_container);
-            LayoutData rankgrid0;
+            LayoutData stats_container;
+            Layout2D.InsideBorderLayout(stats, 8, out stats_container);
+            Layout2D.InsideHorizontalBorderLayout(stats_container, 12, out stats_container);
+            LayoutData statgrid0;
             // Seven rows, one per stat label and value pair: shots, reloads, accuracy, bullseye
             // accuracy, max combo, targets hit, targets missed. Changing the count means changing
             // every index used below.
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 0, out rankgrid0);
-            LayoutData rankgrid1;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 1, out rankgrid1);
-            LayoutData rankgrid2;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 2, out rankgrid2);
-            LayoutData rankgrid3;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 3, out rankgrid3);
-            LayoutData rankgrid4;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 4, out rankgrid4);
-            LayoutData rankgrid5;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 5, out rankgrid5);
-            LayoutData rankgrid6;
-            Layout2D.GridLayout(ranks_container, 1, 7, 5, 6, out rankgrid6);
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 0, out statgrid0);
+            LayoutData statgrid1;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 1, out statgrid1);
+            LayoutData statgrid2;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 2, out statgrid2);
+            LayoutData statgrid3;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 3, out statgrid3);
+            LayoutData statgrid4;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 4, out statgrid4);
+            LayoutData statgrid5;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 5, out statgrid5);
+            LayoutData statgrid6;
+            Layout2D.GridLayout(stats_container, 1, 7, 5, 6, out statgrid6);
 
-            LayoutData ranks_scores0;
-            Layout2D.GridLayout(ranks_scores, 2, 1, 20f, 0, out ranks_scores0);
-            LayoutData ranks_scores1;
-            Layout2D.GridLayout(ranks_scores, 2, 1, 20f, 1, out ranks_scores1);
+            LayoutData ranks0;
+            Layout2D.GridLayout(ranks, 2, 1, 20f, 0, out ranks0);
+            LayoutData ranks1;
+            Layout2D.GridLayout(ranks, 2, 1, 20f, 1, out ranks1);
             
-            Layout2D.InsideHorizontalBorderLayout(ranks_scores0, 5, out ranks_scores0);
-            Layout2D.InsideHorizontalBorderLayout(ranks_scores1, 5, out ranks_scores1);
+            Layout2D.InsideHorizontalBorderLayout(ranks0, 5, out ranks0);
+            Layout2D.InsideHorizontalBorderLayout(ranks1, 5, out ranks1);
             
-            LayoutData scores0_grid_cell0;
-            Layout2D.GridLayout(ranks_scores0, 1, 2, 5f, 0, out scores0_grid_cell0);
-            LayoutData scores0_grid_cell1;
-            Layout2D.GridLayout(ranks_scores0, 1, 2, 5f, 1, out scores0_grid_cell1);
-            LayoutData scores1_grid_cell0;
-            Layout2D.GridLayout(ranks_scores1, 1, 2, 5f, 0, out scores1_grid_cell0);
-            LayoutData scores1_grid_cell1;
-            Layout2D.GridLayout(ranks_scores1, 1, 2, 5f, 1, out scores1_grid_cell1);
+            LayoutData ranks0_label;
+            Layout2D.GridLayout(ranks0, 1, 2, 5f, 0, out ranks0_label);
+            LayoutData ranks0_value;
+            Layout2D.GridLayout(ranks0, 1, 2, 5f, 1, out ranks0_value);
+            LayoutData ranks1_label;
+            Layout2D.GridLayout(ranks1, 1, 2, 5f, 0, out ranks1_label);
+            LayoutData ranks1_value;
+            Layout2D.GridLayout(ranks1, 1, 2, 5f, 1, out ranks1_value);
 
-            Layout2D.InsideHorizontalBorderLayout(scores0_grid_cell1, 10, out scores0_grid_cell1);
-            Layout2D.InsideHorizontalBorderLayout(scores1_grid_cell1, 10, out scores1_grid_cell1);
+            Layout2D.InsideHorizontalBorderLayout(ranks0_value, 10, out ranks0_value);
+            Layout2D.InsideHorizontalBorderLayout(ranks1_value, 10, out ranks1_value);
             
             // Decorative rectangles are added before the text meshes, so the text draws over them
             // when meshes draw in the order they were added.
-            HUDDetailRectangle stat_bar = new HUDDetailRectangle(others);
-            addMesh(stat_bar);
-            HUDDetailRectangle scores0_bar = new HUDDetailRectangle(scores0_grid);
-            addMesh(scores0_bar);
-            HUDDetailRectangle ranks_bar = new HUDDetailRectangle(ranks);
-            addMesh(ranks_bar);
+            HUDDetailRectangle content_bar = new HUDDetailRectangle(content);
+            addMesh(content_bar);
+            HUDDetailRectangle scores_bar = new HUDDetailRectangle(scoresCell);
+            addMesh(scores_bar);
+            HUDDetailRectangle stats_bar = new HUDDetailRectangle(stats);
+            addMesh(stats_bar);
 
             // The true argument seems to mark meshes whose text is rebuilt through StringBuilder
             // in Show(); the static labels pass false. This is read from how the flag is used
             // here.
-            roundText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores0, 1f, VerticalAlignment.Center), 50, true);
+            roundText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, roundTitle, 1f, VerticalAlignment.Center), 50, true);
             roundText.Text = "ROUND";
             addMesh(roundText);
             
-            TextBoxMesh yourScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, stats0_label, .5f, VerticalAlignment.Center), 50, false);
+            TextBoxMesh yourScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores0_label, .5f, VerticalAlignment.Center), 50, false);
             yourScoreText.Text = "YOUR_SCORE".Translate();
             addMesh(yourScoreText);
             
-            yourScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, stats0_value, 0.75f, VerticalAlignment.Center), 50, true);
+            yourScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, scores0_value, 0.75f, VerticalAlignment.Center), 50, true);
             addMesh(yourScore);
             
-            TextBoxMesh goalScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, stats1_label, .5f, VerticalAlignment.Center), 50, false);
+            TextBoxMesh goalScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores1_label, .5f, VerticalAlignment.Center), 50, false);
             goalScoreText.Text = "GOAL_SCORE".Translate();
             addMesh(goalScoreText);
             
-            goalScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, stats1_value, 0.75f, VerticalAlignment.Center), 50, true);
+            goalScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, scores1_value, 0.75f, VerticalAlignment.Center), 50, true);
             addMesh(goalScore);
 
-            TextBoxMesh totalScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, stats2_label, .5f, VerticalAlignment.Center), 50, false);
+            TextBoxMesh totalScoreText = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores2_label, .5f, VerticalAlignment.Center), 50, false);
             totalScoreText.Text = "TOTAL_SCORE_CAPS".Translate();
             addMesh(totalScoreText);
             
-            totalScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, stats2_value, 0.75f, VerticalAlignment.Center), 50, true);
+            totalScore = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Right, scores2_value, 0.75f, VerticalAlignment.Center), 50, true);
             addMesh(totalScore);
 
-            TextBoxMesh shotsFiredText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid0, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh shotsFiredText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid0, 1f, VerticalAlignment.Top), 50, false);
             shotsFiredText.Text = "SHOTS_FIRED".Translate();
             addMesh(shotsFiredText);
             
-            TextBoxMesh reloadsText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid1, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh reloadsText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid1, 1f, VerticalAlignment.Top), 50, false);
             reloadsText.Text = "RELOADS".Translate();
             addMesh(reloadsText);
             
-            TextBoxMesh accuracyText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid2, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh accuracyText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid2, 1f, VerticalAlignment.Top), 50, false);
             accuracyText.Text = "ACCURACY".Translate();
             addMesh(accuracyText);
             
-            TextBoxMesh bullseyeAccuracyText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid3, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh bullseyeAccuracyText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid3, 1f, VerticalAlignment.Top), 50, false);
             bullseyeAccuracyText.Text = "BULLSEYE_ACCURACY".Translate();
             addMesh(bullseyeAccuracyText);
             
-            TextBoxMesh maxComboText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid4, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh maxComboText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid4, 1f, VerticalAlignment.Top), 50, false);
             maxComboText.Text = "MAX_COMBO".Translate();
             addMesh(maxComboText);
             
-            TextBoxMesh targetsHitText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid5, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh targetsHitText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid5, 1f, VerticalAlignment.Top), 50, false);
             targetsHitText.Text = "TARGETS_HIT".Translate();
             addMesh(targetsHitText);
             
-            TextBoxMesh targetsMissedText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, rankgrid6, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh targetsMissedText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, statgrid6, 1f, VerticalAlignment.Top), 50, false);
             targetsMissedText.Text = "TARGETS_MISSED".Translate();
             addMesh(targetsMissedText);
             
             // Values start at "0" so the panel has text before the first Show(); every one is
             // overwritten there.
-            shotsFired = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid0, 1f, VerticalAlignment.Top), 50, true);
+            shotsFired = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid0, 1f, VerticalAlignment.Top), 50, true);
             shotsFired.Text = "0";
             addMesh(shotsFired);
-            reloads = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid1, 1f, VerticalAlignment.Top), 50, true);
+            reloads = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid1, 1f, VerticalAlignment.Top), 50, true);
             reloads.Text = "0";
             addMesh(reloads);
-            accuracy = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid2, 1f, VerticalAlignment.Top), 50, true);
+            accuracy = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid2, 1f, VerticalAlignment.Top), 50, true);
             accuracy.Text = "0";
             addMesh(accuracy);
-            bullseyeAccuracy = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid3, 1f, VerticalAlignment.Top), 50, true);
+            bullseyeAccuracy = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid3, 1f, VerticalAlignment.Top), 50, true);
             bullseyeAccuracy.Text = "0";
             addMesh(bullseyeAccuracy);
-            maxCombo = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid4, 1f, VerticalAlignment.Top), 50, true);
+            maxCombo = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid4, 1f, VerticalAlignment.Top), 50, true);
             maxCombo.Text = "0";
             addMesh(maxCombo);
-            targetsHit = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid5, 1f, VerticalAlignment.Top), 50, true);
+            targetsHit = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid5, 1f, VerticalAlignment.Top), 50, true);
             targetsHit.Text = "0";
             addMesh(targetsHit);
-            targetsMissed = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, rankgrid6, 1f, VerticalAlignment.Top), 50, true);
+            targetsMissed = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, statgrid6, 1f, VerticalAlignment.Top), 50, true);
             targetsMissed.Text = "0";
             addMesh(targetsMissed);
             
-            TextBoxMesh worldRankText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores0_grid_cell0, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh worldRankText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, ranks0_label, 1f, VerticalAlignment.Top), 50, false);
             worldRankText.Text = "WORLD_RANK".Translate();
             addMesh(worldRankText);
             
-            worldRank = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, scores0_grid_cell1, 1f, VerticalAlignment.Top), 50, true);
+            worldRank = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, ranks0_value, 1f, VerticalAlignment.Top), 50, true);
             worldRank.Text = "0";
             addMesh(worldRank);
             
-            TextBoxMesh friendsRankText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, scores1_grid_cell0, 1f, VerticalAlignment.Top), 50, false);
+            TextBoxMesh friendsRankText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Left, ranks1_label, 1f, VerticalAlignment.Top), 50, false);
             friendsRankText.Text = "FRIENDS_RANK".Translate();
             addMesh(friendsRankText);
             
-            friendsRank = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, scores1_grid_cell1, 1f, VerticalAlignment.Top), 50, true);
+            friendsRank = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, ranks1_value, 1f, VerticalAlignment.Top), 50, true);
             friendsRank.Text = "0";
             addMesh(friendsRank);
             
-            buttonsText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, roundBar, 1f, VerticalAlignment.Center), 50, true);
+            buttonsText = new TextBoxMesh(GameTemplate.StandardFont, new TextBoxDrawProperties(HorizontalAlignment.Right, buttonBar, 1f, VerticalAlignment.Center), 50, true);
             // The hint sits in a child item so it can be hidden on its own while the panel is
             // visible, until the input delay has passed.
             buttons = new RenderItem(buttonsText);
