@@ -46,14 +46,14 @@ namespace FiringRange.Template.Controls
 
             HUDRectangle hud = new HUDRectangle(new Vector2(630 + 70, 490));
 
-            HUDDetailRectangle enClarity = new HUDDetailRectangle(new Vector2(600 + 60, 400));
-            enClarity.Offset = new Vector2(0, 25);
+            HUDDetailRectangle rowsRect = new HUDDetailRectangle(new Vector2(600 + 60, 400));
+            rowsRect.Offset = new Vector2(0, 25);
 
             HUDDetailRectangle filterRect = new HUDDetailRectangle(new Vector2(600 + 60, 58));
             filterRect.Offset = new Vector2(0, -201);
 
             item.addMesh(hud);
-            item.addMesh(enClarity);
+            item.addMesh(rowsRect);
             item.addMesh(filterRect);
 
             // Rows are 24 units apart starting at y 185, so the fifteenth row sits at 185 - 24 *
@@ -82,43 +82,43 @@ namespace FiringRange.Template.Controls
             periodText = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(-325, -212), HorizontalAlignment.LEFT), 20);
             item.addMesh(periodText);
 
-            TextMesh gfs = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(-75, -180), HorizontalAlignment.LEFT), 20, false);
+            TextMesh myBestScoreText = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(-75, -180), HorizontalAlignment.LEFT), 20, false);
 
             // Button glyph and translated label are joined without a separator.
-            gfs.Text = String.Format("{0}{1}", InputManager.GetInputGlyph(InputManager.MenuInputCodes.Y), LanguageExtender.Translate("MY_BEST_SCORE"));
+            myBestScoreText.Text = String.Format("{0}{1}", InputManager.GetInputGlyph(InputManager.MenuInputCodes.Y), LanguageExtender.Translate("MY_BEST_SCORE"));
 
-            item.addMesh(gfs);
+            item.addMesh(myBestScoreText);
 
-            TextMesh ngfs = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(-75, -212), HorizontalAlignment.LEFT), 20, false);
+            TextMesh challengeText = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(-75, -212), HorizontalAlignment.LEFT), 20, false);
 
-            ngfs.Text = String.Format("{0}{1}", InputManager.GetInputGlyph(InputManager.MenuInputCodes.RightShoulder), LanguageExtender.Translate("CHALLENGE"));
+            challengeText.Text = String.Format("{0}{1}", InputManager.GetInputGlyph(InputManager.MenuInputCodes.RightShoulder), LanguageExtender.Translate("CHALLENGE"));
 
-            item.addMesh(ngfs);
+            item.addMesh(challengeText);
 
-            TextMesh ie = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(325, -196), HorizontalAlignment.RIGHT), 40, false);
+            TextMesh instructionsText = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(0.75f, new Vector2(325, -196), HorizontalAlignment.RIGHT), 40, false);
 
-            ie.Text = LanguageExtender.Translate("HIGH_SCORES_INSTRUCTIONS");
+            instructionsText.Text = LanguageExtender.Translate("HIGH_SCORES_INSTRUCTIONS");
 
-            item.addMesh(ie);
+            item.addMesh(instructionsText);
 
             // Column headers at y 215 share the x positions and alignments of the row columns
             // below them.
-            TextMesh scti = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(230, 215), HorizontalAlignment.RIGHT), 40, false);
-            scti.Diffuse = GameTemplate.DialogTitleColor;
-            scti.Text = LanguageManager.Texts["SCORE"];
-            item.addMesh(scti);
-            scti = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(315, 215), HorizontalAlignment.RIGHT), 40, false);
-            scti.Diffuse = GameTemplate.DialogTitleColor;
-            scti.Text = LanguageManager.Texts["LEVEL"];
-            item.addMesh(scti);
-            scti = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-315, 215), HorizontalAlignment.LEFT), 40, false);
-            scti.Diffuse = GameTemplate.DialogTitleColor;
-            scti.Text = "#";
-            item.addMesh(scti);
-            scti = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-250, 215), HorizontalAlignment.LEFT), 40, false);
-            scti.Diffuse = GameTemplate.DialogTitleColor;
-            scti.Text = LanguageManager.Texts["NAME"];
-            item.addMesh(scti);
+            TextMesh columnTitle = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(230, 215), HorizontalAlignment.RIGHT), 40, false);
+            columnTitle.Diffuse = GameTemplate.DialogTitleColor;
+            columnTitle.Text = LanguageManager.Texts["SCORE"];
+            item.addMesh(columnTitle);
+            columnTitle = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(315, 215), HorizontalAlignment.RIGHT), 40, false);
+            columnTitle.Diffuse = GameTemplate.DialogTitleColor;
+            columnTitle.Text = LanguageManager.Texts["LEVEL"];
+            item.addMesh(columnTitle);
+            columnTitle = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-315, 215), HorizontalAlignment.LEFT), 40, false);
+            columnTitle.Diffuse = GameTemplate.DialogTitleColor;
+            columnTitle.Text = "#";
+            item.addMesh(columnTitle);
+            columnTitle = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-250, 215), HorizontalAlignment.LEFT), 40, false);
+            columnTitle.Diffuse = GameTemplate.DialogTitleColor;
+            columnTitle.Text = LanguageManager.Texts["NAME"];
+            item.addMesh(columnTitle);
 
             // Scale is applied to the whole panel after all meshes are added, so every offset
             // above is in unscaled units.
