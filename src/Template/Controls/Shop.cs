@@ -129,7 +129,7 @@ namespace FiringRange.Template.Controls
 		{
 			// Index before input, compared afterwards so OnChange fires at most once per frame
 			// however many keys moved the cursor.
-			int currentIndex0 = currentIndex;
+			int previousIndex = currentIndex;
 			if (InputManager.MenuLeftRepeat())
 			{
 				if (currentIndex > 0)
@@ -157,14 +157,13 @@ namespace FiringRange.Template.Controls
 			var previousCategory = currentCategory;
 			if (InputManager.MenuPrevPageRepeat())
 			{
-				// Adding 7 keeps the dividend non-negative, since C# % keeps the sign of the left
-				// operand. 0 - 1 + 7 = 6 wraps to the last category. The 7 must match the category
-				// count here, at 158 and in the award loop.
-				currentCategory = (SkinManager.SkinCategory)(((int)currentCategory - 1 + 7) % 7);
+				// Adding the category count keeps the dividend non-negative, since C# % keeps the
+				// sign of the left operand. 0 - 1 + 7 = 6 wraps to the last category.
+				currentCategory = (SkinManager.SkinCategory)(((int)currentCategory - 1 + (int)SkinManager.SkinCategory.Count) % (int)SkinManager.SkinCategory.Count);
 			}
 			if (InputManager.MenuNextPageRepeat())
 			{
-				currentCategory = (SkinManager.SkinCategory)(((int)currentCategory + 1) % 7);
+				currentCategory = (SkinManager.SkinCategory)(((int)currentCategory + 1) % (int)SkinManager.SkinCategory.Count);
 			}
 			if (currentCategory != previousCategory)
 			{
@@ -177,7 +176,7 @@ namespace FiringRange.Template.Controls
 			// First index of the 10-item page that holds the cursor, e.g. 13 / 10 * 10 = 10.
 			this.baseIndex = this.currentIndex / ITEMS_PER_PAGE * ITEMS_PER_PAGE;
 
-			if (currentIndex0 != currentIndex || currentCategory != previousCategory)
+			if (previousIndex != currentIndex || currentCategory != previousCategory)
 			{
 				if (OnChange != null)
 					OnChange();
@@ -213,11 +212,11 @@ namespace FiringRange.Template.Controls
 							// The inner loop stops at the first skin that is neither default nor
 							// unlocked. show_me_the_money needs no such skin in the current
 							// category; gold_farmer needs none in any category.
-							for (int categoryI = 0; categoryI < 7; categoryI++)
+							for (int categoryIndex = 0; categoryIndex < (int)SkinManager.SkinCategory.Count; categoryIndex++)
 							{
 								bool completedCategory = true;
 
-								var skins = SkinManager.Instance.GetSkins((SkinManager.SkinCategory)categoryI);
+								var skins = SkinManager.Instance.GetSkins((SkinManager.SkinCategory)categoryIndex);
 
 								foreach (var skin in skins)
 								{
@@ -230,7 +229,7 @@ namespace FiringRange.Template.Controls
 
 								// Only the category just bought from can grant the award, so
 								// buying there after finishing it grants it again.
-								if (completedCategory && categoryI == (int)currentCategory)
+								if (completedCategory && categoryIndex == (int)currentCategory)
 								{
 									foreach (var i in InputManager.PlayerIndices)
 										AwardManager.Instance.UnlockAward(i, GameAwards.ShowMeTheMoney);

@@ -211,31 +211,31 @@ namespace FiringRange.Template.Controls
 				this.size = size;
 				this.shop = shop;
 
-				Quasar.Global.Layout2D.LayoutData l0 = new Quasar.Global.Layout2D.LayoutData(size);
+				Quasar.Global.Layout2D.LayoutData area = new Quasar.Global.Layout2D.LayoutData(size);
 
-				Quasar.Global.Layout2D.InsideBorderLayout(l0, 0, out l0);
+				Quasar.Global.Layout2D.InsideBorderLayout(area, 0, out area);
 
-				Quasar.Global.Layout2D.LayoutData l1, l2;
+				Quasar.Global.Layout2D.LayoutData upperArea, priceArea;
 
-				Quasar.Global.Layout2D.VerticalFloatFixedLayout(l0, 100, 2, out l2, out l1);
+				Quasar.Global.Layout2D.VerticalFloatFixedLayout(area, 100, 2, out priceArea, out upperArea);
 
-				Quasar.Global.Layout2D.LayoutData l3, l4;
+				Quasar.Global.Layout2D.LayoutData titleArea, lowerArea;
 
-				Quasar.Global.Layout2D.VerticalFixedFloatLayout(l1, DETAILS_ICON_BG_SIZE.Y, 20, out l3, out l4);
+				Quasar.Global.Layout2D.VerticalFixedFloatLayout(upperArea, DETAILS_ICON_BG_SIZE.Y, 20, out titleArea, out lowerArea);
 
 				addMesh(new Quasar.GameUtils.Meshes.HUDDetailRectangle(new Vector2(size.X + 20, size.Y + 20)));
 				
-				title = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, l3, 1, VerticalAlignment.Top), 40, false);
+				title = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, titleArea, 1, VerticalAlignment.Top), 40, false);
 
 				title.Text = "DETAILS_TITLE";
 
 				addMesh(title);
 
-				price = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, l2, 1, VerticalAlignment.Bottom), 40, true);
+				price = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, priceArea, 1, VerticalAlignment.Bottom), 40, true);
 
 				addMesh(price);
 
-				target = RenderPass2D.CreateRenderTarget(l0.size);
+				target = RenderPass2D.CreateRenderTarget(area.size);
 
 				rp = new RenderProcess(target);
 
@@ -244,7 +244,7 @@ namespace FiringRange.Template.Controls
 				rp.FinalRenderPass.BackgroundColor = new Microsoft.Xna.Framework.Color(0, 0, 0, 0);
 				rp.FinalRenderPass.MustClearDepth = true;
 
-				weaponSkinScene = new WeaponSkinScene(l0.size);
+				weaponSkinScene = new WeaponSkinScene(area.size);
 
 				rp.addSource(weaponSkinScene);
 
@@ -254,7 +254,7 @@ namespace FiringRange.Template.Controls
 				BaseGame.Instance.CurrentGameSection.AddExtraRenderProcess(rp);
 				BaseGame.Instance.CurrentGameSection.AddScene(weaponSkinScene, false);
 
-				weaponRectangle = new Sized2DRectangleMesh(l0, target);
+				weaponRectangle = new Sized2DRectangleMesh(area, target);
 				addMesh(weaponRectangle);
 			}
 
@@ -304,9 +304,9 @@ namespace FiringRange.Template.Controls
 			{
 				this.size = size;
 
-				Quasar.Global.Layout2D.LayoutData l0 = new Quasar.Global.Layout2D.LayoutData(size);
+				Quasar.Global.Layout2D.LayoutData area = new Quasar.Global.Layout2D.LayoutData(size);
 
-				currentMoney = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, l0, 1, VerticalAlignment.Top), 60, true);
+				currentMoney = new TextBoxMesh(GameTemplate.TitleFont, new TextBoxDrawProperties(HorizontalAlignment.Center, area, 1, VerticalAlignment.Top), 60, true);
 
 				addMesh(currentMoney);
 			}
@@ -360,7 +360,7 @@ namespace FiringRange.Template.Controls
 		{
 			this.shop = shop;
 
-			RenderItem items = new RenderItem();
+			RenderItem grid = new RenderItem();
 
 			// Half-widths and half-heights are used for centring. iconsWidth is (75 + 144 + 16) *
 			// 0.5 = 117.5 and iconsHeight is (360 + 8) * 0.5 = 184, which gives itemsHeight = 368
@@ -373,14 +373,14 @@ namespace FiringRange.Template.Controls
 
 			addMesh(new Quasar.GameUtils.Meshes.HUDRectangle(
 				new Vector2(Quasar.Elements.Cameras.Camera2D.PseudoBackBufferWidth * 0.8f + 65, itemsHeight + 70)));
-			items.addMesh(new Quasar.GameUtils.Meshes.HUDDetailRectangle(new Vector2(iconsWidth * 2 + 30, iconsHeight * 2 + 30)));
+			grid.addMesh(new Quasar.GameUtils.Meshes.HUDDetailRectangle(new Vector2(iconsWidth * 2 + 30, iconsHeight * 2 + 30)));
 
 			// Ten slots in 2 columns by 5 rows, filled row by row. For example, i = 3 gives column
 			// 1, row 1.
-			for (int i = 0; i < 10; ++i)
+			for (int i = 0; i < Shop.ITEMS_PER_PAGE; ++i)
 			{
-				int x = (i % 2);
-				int y = (i / 2);
+				int x = (i % Shop.NUM_COLUMNS);
+				int y = (i / Shop.NUM_COLUMNS);
 
 				ItemData current = new ItemData(shop, i);
 
@@ -390,7 +390,7 @@ namespace FiringRange.Template.Controls
 					iconsHeight - (y + 0.5f) * ITEM_BG_SIZE.Y - (y) * ITEM_SPACING.Y, 0);
 
 				this.items.Add(current);
-				items.addChild(current);
+				grid.addChild(current);
 			}
 
 			selectionIcon = new Sized2DRectangleMesh(SELECTION_ICON_SIZE, TextureManager.Textures["GUI/Shop/SelectionIcon"]);
@@ -410,12 +410,12 @@ namespace FiringRange.Template.Controls
 
 			selectionIconItem = new RenderItem(selectionIcon);
 
-			items.addChild(selectionIconItem);
-			items.addChild(shopArrows);
+			grid.addChild(selectionIconItem);
+			grid.addChild(shopArrows);
 
-			items.Transform.Translation = new Vector3(-Quasar.Elements.Cameras.Camera2D.PseudoBackBufferWidth * 0.4f + iconsWidth, -22.5f, 0);
+			grid.Transform.Translation = new Vector3(-Quasar.Elements.Cameras.Camera2D.PseudoBackBufferWidth * 0.4f + iconsWidth, -22.5f, 0);
 
-			addChild(items);
+			addChild(grid);
 
 			header = new CategoryHeader(iconsWidth * 2 + 40);
 			header.Transform.Translation = new Vector3(-Quasar.Elements.Cameras.Camera2D.PseudoBackBufferWidth * 0.4f + iconsWidth, itemsHeight * 0.5f, 0);
@@ -443,7 +443,7 @@ namespace FiringRange.Template.Controls
 			// The arrows are hidden through alpha. Next shows only when more than ten items remain
 			// from BaseIndex on.
 			prevArrow.Alpha = shop.BaseIndex == 0 ? 0 : 1;
-			nextArrow.Alpha = shop.Items.Count > shop.BaseIndex + 10 ? 1 : 0;
+			nextArrow.Alpha = shop.Items.Count > shop.BaseIndex + Shop.ITEMS_PER_PAGE ? 1 : 0;
 
 			foreach (ItemData item in this.items)
 			{
@@ -461,7 +461,7 @@ namespace FiringRange.Template.Controls
 			header.Category = shop.CurrentCategory;
 
 			prevArrow.Alpha = shop.BaseIndex == 0 ? 0 : 1;
-			nextArrow.Alpha = shop.Items.Count > shop.BaseIndex + 10 ? 1 : 0;
+			nextArrow.Alpha = shop.Items.Count > shop.BaseIndex + Shop.ITEMS_PER_PAGE ? 1 : 0;
 
 			foreach (ItemData item in this.items)
 			{
