@@ -61,11 +61,11 @@ namespace FiringRange.Scenes
         /// consecutive calls never stack models. The skin is cast to the subtype the category
         /// expects; a mismatched skin gives null and then fails on first member access.
         /// </summary>
-        public void Update(SkinManager.SkinCategory weaponType, SkinManager.Skin skin)
+        public void Update(SkinManager.SkinCategory skinCategory, SkinManager.Skin skin)
         {
             weaponPivot.clearMeshes();
             weaponPivot.clearChildren();
-            switch (weaponType)
+            switch (skinCategory)
             {
                 case SkinManager.SkinCategory.Target:
                 case SkinManager.SkinCategory.SmallTarget:
@@ -73,7 +73,7 @@ namespace FiringRange.Scenes
                         weaponPivot.Transform.Translation = new Vector3(0, 0, -0);
                         // Large targets preview at 0.1 and small targets at 0.07, so the size
                         // difference shows even though both use the same mesh.
-                        weaponItem.Transform.Scale = weaponType == SkinManager.SkinCategory.Target ? new Vector3(0.1f, 0.1f, 0.1f) : new Vector3(0.07f, 0.07f, 0.07f);
+                        weaponItem.Transform.Scale = skinCategory == SkinManager.SkinCategory.Target ? new Vector3(0.1f, 0.1f, 0.1f) : new Vector3(0.07f, 0.07f, 0.07f);
 
                         var weapon = skin as SkinManager.ObjectSkin;
                         var mesh = "Target/TargetMesh";
@@ -81,7 +81,7 @@ namespace FiringRange.Scenes
                         weaponPivot.Transform.Scale = Vector3.One;
                         var xmesh = new XMesh(mesh)
                         {
-                            Texture = TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(weaponType) + "/" + weapon.Texture],
+                            Texture = TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(skinCategory) + "/" + weapon.Texture],
                             Shader = ShaderManager.Shaders[weapon.Shader]
                         };
                         // Material values are forced to white and fixed shininess so the skin
@@ -104,7 +104,7 @@ namespace FiringRange.Scenes
                         var weapon = skin as SkinManager.ObjectSkin;
 
                         var mesh = "";
-                        switch(weaponType)
+                        switch(skinCategory)
                         {
                             case SkinManager.SkinCategory.AssaultRifle:
                                 weaponItem.Transform.Scale = new Vector3(0.5f, .5f, .5f);
@@ -129,7 +129,7 @@ namespace FiringRange.Scenes
                         weaponPivot.Transform.Scale = Vector3.One;
                         var xmesh = new XMesh(mesh)
                         {
-                            Texture = TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(weaponType) + "/" + weapon.Texture],
+                            Texture = TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(skinCategory) + "/" + weapon.Texture],
                             Shader = ShaderManager.Shaders[weapon.Shader]
                         };
                         xmesh.FirstMaterial.Shininess = 40;
@@ -141,12 +141,12 @@ namespace FiringRange.Scenes
                         // Only weapon categories reach this branch, so the condition always holds
                         // here; the extra texture slots are filled only when the skin names a
                         // texture.
-                        if (weaponType != SkinManager.SkinCategory.Target && weaponType != SkinManager.SkinCategory.SmallTarget)
+                        if (skinCategory != SkinManager.SkinCategory.Target && skinCategory != SkinManager.SkinCategory.SmallTarget)
                         {
                             if (weapon.Texture2.Length > 0)
-                                xmesh.FirstMaterial.SetTexture(1, TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(weaponType) + "/" + weapon.Texture2]);
+                                xmesh.FirstMaterial.SetTexture(1, TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(skinCategory) + "/" + weapon.Texture2]);
                             if (weapon.Texture3.Length > 0)
-                                xmesh.FirstMaterial.SetTexture(2, TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(weaponType) + "/" + weapon.Texture3]);
+                                xmesh.FirstMaterial.SetTexture(2, TextureManager.Textures["Skins/" + SkinManager.GetSkinCategoryText(skinCategory) + "/" + weapon.Texture3]);
 
                             // Slot 3 always gets the shared cubemap, whatever the skin provides.
                             xmesh.FirstMaterial.SetTexture(3, CubeTextureManager.Textures["Cubemap"]);

@@ -74,26 +74,26 @@ namespace FiringRange.Items.Game
 
             // Spread, e.g. offset 0.01 and full movement gives 16 + 6 + 12 = 34. It is scaled by
             // the current fade, so bars close in on the centre as they vanish.
-            float derivation = 16 + stage.Player.CurrentShootOffset * 600 + movingEffect * 12;
+            float spread = 16 + stage.Player.CurrentShootOffset * 600 + movingEffect * 12;
             // Reads bar 0's alpha from before this frame's damping below, so the spread lags the
             // fade by one frame.
-            derivation *= rectangles[0].Alpha;
+            spread *= rectangles[0].Alpha;
             for (int i = 0; i < 4; i++)
             {
                 rectangles[i].Alpha = GameMath.Damping(rectangles[i].Alpha, alpha, 0.85f);
                 switch (i)
                 {
                     case 0:
-                        rectangles[i].Transform.Translation = new Vector3(derivation, 0, 0);
+                        rectangles[i].Transform.Translation = new Vector3(spread, 0, 0);
                         break;
                     case 1:
-                        rectangles[i].Transform.Translation = new Vector3(0, -derivation, 0);
+                        rectangles[i].Transform.Translation = new Vector3(0, -spread, 0);
                         break;
                     case 2:
-                        rectangles[i].Transform.Translation = new Vector3(-derivation, 0, 0);
+                        rectangles[i].Transform.Translation = new Vector3(-spread, 0, 0);
                         break;
                     case 3:
-                        rectangles[i].Transform.Translation = new Vector3(0, derivation, 0);
+                        rectangles[i].Transform.Translation = new Vector3(0, spread, 0);
                         break;
                 }
             }

@@ -47,7 +47,7 @@ namespace FiringRange.Items.Game
             base.DoUpdate();
         }
 
-        private void CheckEntity(Target t, float pivotHeight)
+        private void CheckEntity(Target t, float radius)
         {
             Vector3 position = t.WorldPosition;
 
@@ -62,7 +62,7 @@ namespace FiringRange.Items.Game
             // Dropped to the ground, then raised 0.01 so the shadow does not lie exactly on the
             // ground plane.
             rect.Position = position + new Vector3(0,0.01f,0);
-            rect.Size = new Vector2(pivotHeight * 3f, 0.65f);
+            rect.Size = new Vector2(radius * 3f, 0.65f);
             
             this.shadowMesh.AddRectangle(ref rect);
         }

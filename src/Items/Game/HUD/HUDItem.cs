@@ -144,9 +144,9 @@ namespace FiringRange.Items.Game.HUD
             {
                 // Progress as a percentage capped at 100, e.g. 750 of 1000 gives 75. Integer
                 // division truncates, and a TargetScore of zero would throw.
-                int hitScore = System.Math.Min(100, stage.TargetManager.RoundScore * 100 / stage.TargetManager.CurrentRoundDescription.TargetScore);
+                int goalProgress = System.Math.Min(100, stage.TargetManager.RoundScore * 100 / stage.TargetManager.CurrentRoundDescription.TargetScore);
                 goal.StringBuilder.Length = 0;
-                goal.StringBuilder.AppendNumber(hitScore, 2, AppendNumberOptions.ZeroPad);
+                goal.StringBuilder.AppendNumber(goalProgress, 2, AppendNumberOptions.ZeroPad);
                 goal.StringBuilder.Append("%");
 
                 int currentRound = stage.TargetManager.CurrentRound + 1;
@@ -160,7 +160,7 @@ namespace FiringRange.Items.Game.HUD
                 {
                     // Latch: the voice plays once per entry into the last ten seconds, and only if
                     // the goal is not yet met; it re-arms when time goes back above ten.
-                    if (hitScore < 100 && hurryUpSoundEnabled)
+                    if (goalProgress < 100 && hurryUpSoundEnabled)
                     {
                         hurryUpSound.Start();
                     }

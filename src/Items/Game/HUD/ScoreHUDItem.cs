@@ -73,20 +73,20 @@ namespace FiringRange.Items.Game.HUD
 
                 // Banked game score plus the points earned so far in the current round, so the
                 // rank moves live while shooting.
-                long roundScore = data.Score + stage.TargetManager.RoundScore;
+                long gameScore = data.Score + stage.TargetManager.RoundScore;
 
-                StringBuilderExtensions.AppendNumber(totalScore.StringBuilder, roundScore, AppendNumberOptions.ExtraDigit);
+                StringBuilderExtensions.AppendNumber(totalScore.StringBuilder, gameScore, AppendNumberOptions.ExtraDigit);
 
                 // PositionForScore is zero-based; adding one gives the displayed place, so 1 means
                 // first.
-                int myPlace = GameScoreManager.Instance.ScoreOrganizer.PositionForScore(roundScore, lastPeriod) + 1;
+                int myPlace = GameScoreManager.Instance.ScoreOrganizer.PositionForScore(gameScore, lastPeriod) + 1;
 
                 // While the player is first in the current period, fall back to the next lower
                 // period so there is still someone to chase, until value 0 is reached.
                 while(myPlace == 1 && lastPeriod > 0)
                 {
                     lastPeriod = (ScorePeriod)(((int)lastPeriod) - 1);
-                    myPlace = GameScoreManager.Instance.ScoreOrganizer.PositionForScore(roundScore, lastPeriod) + 1;
+                    myPlace = GameScoreManager.Instance.ScoreOrganizer.PositionForScore(gameScore, lastPeriod) + 1;
                 }
 
                 // A place above 1 guarantees an entry at index myPlace - 2, the player directly
@@ -116,7 +116,7 @@ namespace FiringRange.Items.Game.HUD
                     // bar is shown full instead.
                     if (range > 0)
                     {
-                        float ratio = (float)(roundScore - bottom) / range;
+                        float ratio = (float)(gameScore - bottom) / range;
 
                         nextBar.UpdateProgress(ratio);
                     }

@@ -306,14 +306,14 @@ namespace FiringRange.Logic.Mode.Arcade
     }
     #endregion
 
-    public void SetCurrentSkin(SkinCategory weaponType, Skin skin)
+    public void SetCurrentSkin(SkinCategory skinCategory, Skin skin)
     {
-      currentSkin[weaponType] = skin;
+      currentSkin[skinCategory] = skin;
     }
 
-    public Skin GetCurrentSkin(SkinCategory weaponType)
+    public Skin GetCurrentSkin(SkinCategory skinCategory)
     {
-      return currentSkin[weaponType];
+      return currentSkin[skinCategory];
     }
 
     public void IncMoney(long amount)
@@ -321,9 +321,9 @@ namespace FiringRange.Logic.Mode.Arcade
       money += amount;
     }
 
-    public Skin GetSkin(SkinCategory weaponType, string name)
+    public Skin GetSkin(SkinCategory skinCategory, string name)
     {
-      List<Skin> skins = GetSkins(weaponType);
+      List<Skin> skins = GetSkins(skinCategory);
 
       if (skins == null)
         return null;
@@ -359,9 +359,9 @@ namespace FiringRange.Logic.Mode.Arcade
       }
     }
 
-    void unlockSkin(SkinCategory weaponType, string name)
+    void unlockSkin(SkinCategory skinCategory, string name)
     {
-      Skin skin = GetSkin(weaponType, name);
+      Skin skin = GetSkin(skinCategory, name);
 
       if (skin == null)
         return;
@@ -508,9 +508,9 @@ namespace FiringRange.Logic.Mode.Arcade
       }
     }
 
-    public static string GetSkinCategoryText(SkinCategory weaponType)
+    public static string GetSkinCategoryText(SkinCategory skinCategory)
     {
-      switch (weaponType)
+      switch (skinCategory)
       {
         case SkinCategory.Pistol:
           return "Pistol";
@@ -538,9 +538,9 @@ namespace FiringRange.Logic.Mode.Arcade
       }
     }
 
-    public static string GetSkinCategoryTitleText(SkinCategory weaponType)
+    public static string GetSkinCategoryTitleText(SkinCategory skinCategory)
     {
-      switch (weaponType)
+      switch (skinCategory)
       {
         case SkinCategory.Pistol:
           return "PISTOL_TITLE";
