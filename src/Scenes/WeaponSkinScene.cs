@@ -37,7 +37,7 @@ namespace FiringRange.Scenes
             
             // Aspect ratio comes from the viewport size passed in; a zero height would give an
             // infinite or NaN ratio.
-            float ratio = size.X / (float)size.Y;
+            float ratio = size.X / size.Y;
             camera.SetViewportSize(ratio, MathHelper.ToRadians(30));
             Camera = camera;
 

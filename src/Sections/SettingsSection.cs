@@ -181,7 +181,7 @@ namespace FiringRange.Sections
 		{
 			Gamepad.VibrationEnabled = vibrationSelector.CurrentOption == 1;
             Scores.GameScoreManager.EnableP2P = p2pSelector.CurrentOption == 1;
-			Logic.Stage.Player.Sensitivity = (float)sensitivitySelector.CurrentOption * 0.1f;
+			Logic.Stage.Player.Sensitivity = sensitivitySelector.CurrentOption * 0.1f;
             Logic.Stage.Player.InvertVertical = invertVerticalSelector.CurrentOption == 1;
             Logic.Stage.Player.InvertHorizontal = invertHorizontalSelector.CurrentOption == 1;
             Config.GameConfig.SaveConfig();

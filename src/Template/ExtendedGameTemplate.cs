@@ -59,8 +59,7 @@ namespace FiringRange.Template
             interactionAudio = new PooledAudio(SoundEffectManager.SoundEffects[interactAudioName], 3);
             selectorAudio = new PooledAudio(SoundEffectManager.SoundEffects[selectorAudioName], 5);
             cancelAudio = new PooledAudio(SoundEffectManager.SoundEffects["MenuBack"], 3);
-            PooledAudio moveAudioAux = new PooledAudio(SoundEffectManager.SoundEffects["MenuMove"], 3);
-            moveAudio = moveAudioAux;
+            moveAudio = new PooledAudio(SoundEffectManager.SoundEffects["MenuMove"], 3);
             DialogTitleColor = GameMath.RGBToVector(86, 233, 210);            
             DialogTitleColorDisabled = GameMath.RGBToVector(36, 147, 130);
             standardFont = "Standard";
@@ -109,8 +108,7 @@ namespace FiringRange.Template
         
         public override GroupNode CreateGroup(Group group)
         {
-            GroupNode groupNode = base.CreateGroup(group);
-            return groupNode;
+            return base.CreateGroup(group);
         }
 
         public override Quasar.Element CreateControl(Quasar.GUI.Control control)

@@ -97,7 +97,7 @@ namespace FiringRange.Items.Game {
                             else
                                 txt.Alpha = GameMath.Damping(txt.Alpha, 0, 0.92f);
                         }
-                        data.item.Transform.Translation=data.startPoint+new Vector3(0, 0, -currentTime*0.001f*1);
+                        data.item.Transform.Translation=data.startPoint+new Vector3(0, 0, -currentTime*0.001f);
                     }
                 }
             }

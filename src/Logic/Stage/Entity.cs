@@ -79,7 +79,6 @@ namespace FiringRange.Logic.Stage
 
         public virtual void Dispose()
         {
-            return;
         }
 
         /// <summary>

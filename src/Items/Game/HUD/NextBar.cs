@@ -13,7 +13,7 @@ namespace FiringRange.Items.Game.HUD
         /// <summary>
         /// Sixteen squares spaced 10 apart at 10..160, each 16 wide, give the overall extent.
         /// </summary>
-        public const float TOTAL_WIDTH = (float)(16 * 10 + 6);
+        public const float TOTAL_WIDTH = RECTANGLE_COUNT * 10 + 6;
 
         RectangleListMesh mesh;
 
@@ -36,7 +36,7 @@ namespace FiringRange.Items.Game.HUD
             {
                 // Square i lights red when i/16 < value; value 0.5 lights the first 8, and value
                 // above 15/16 lights all 16.
-                float factor = (float)i / 16;
+                float factor = (float)i / RECTANGLE_COUNT;
                 r.Position = new Vector3(10 * (i + 1), 8, 0);
 
                 if (factor < value)
