@@ -44,16 +44,16 @@ namespace FiringRange.Items.Game
                 // Projects with the stage camera, then unprojects with the scene's 2D camera,
                 // giving coordinates centred on the screen. Targets past 47% of the width or
                 // height count as off screen.
-                Vector4 test = Scene.CurrentInstance.Camera.UnprojectPoint(screenPoint);
-                if(Math.Abs(test.X) >= Camera2D.PseudoBackBufferWidth * 0.47f ||
-                    Math.Abs(test.Y) >= Camera2D.PseudoBackBufferHeight * 0.47f)
+                Vector4 centredPoint = Scene.CurrentInstance.Camera.UnprojectPoint(screenPoint);
+                if(Math.Abs(centredPoint.X) >= Camera2D.PseudoBackBufferWidth * 0.47f ||
+                    Math.Abs(centredPoint.Y) >= Camera2D.PseudoBackBufferHeight * 0.47f)
                 {
                     RectangleListMesh.RectangleData rect = new RectangleListMesh.RectangleData();
                     rect.Size = new Vector2(64f);
                     rect.Diffuse = Vector4.One;
                     // Clamped to 42.5%, inside the 47% threshold. With a width of 1280, the
                     // threshold is 601.6 and the icon sits at most 544 from the centre.
-                    rect.Position = new Vector3(GameMath.Clamp(-Camera2D.PseudoBackBufferSize * 0.425f, Camera2D.PseudoBackBufferSize * 0.425f, GameMath.ToVector2(test)),0f);
+                    rect.Position = new Vector3(GameMath.Clamp(-Camera2D.PseudoBackBufferSize * 0.425f, Camera2D.PseudoBackBufferSize * 0.425f, GameMath.ToVector2(centredPoint)),0f);
 
                     // The icon points from the screen centre toward the target. The position is
                     // never zero here because it passed the threshold.

@@ -133,25 +133,25 @@ namespace FiringRange.Logic.Stage {
         /// is damped before the new shot adds to it.
         /// </summary>
         public void Update() {
-            float zf = 1;
+            float targetZoom = 1;
             this.isZoomed = false;
             if (weapon.State != Weapon.WeaponState.Reloading && inputGroup.LeftTriggerState()) {
-                zf = weapon.ZoomFactor;
+                targetZoom = weapon.ZoomFactor;
                 this.isZoomed = true;
             }
             // The zoom eases toward its target by damping, so zooming in or out never jumps in a
             // single frame.
-            this.zoomFactor = GameMath.Damping(zoomFactor, zf, 0.9f);
+            this.zoomFactor = GameMath.Damping(zoomFactor, targetZoom, 0.9f);
             // Movement and aim are summed, so both sticks steer together. The length is capped at
             // 1 before the curve.
-            Vector2 rs = inputGroup.Movement() + inputGroup.Aim();
-            float rsl = rs.Length();
-            if (rsl > 1)
-                rsl = 1;
+            Vector2 stick = inputGroup.Movement() + inputGroup.Aim();
+            float stickLength = stick.Length();
+            if (stickLength > 1)
+                stickLength = 1;
             // Squaring the length gives finer control near the centre. For example, a stick at 0.5
             // turns at 0.25.
-            rsl = (float)Math.Pow(Math.Abs(rsl), 2) * Math.Sign(rsl);
-            rs = GameMath.VectorSetLength(rs, rsl);
+            stickLength = (float)Math.Pow(Math.Abs(stickLength), 2) * Math.Sign(stickLength);
+            stick = GameMath.VectorSetLength(stick, stickLength);
             float swayAmount = weapon.Sway(this.isZoomed);
             this.currentSway = GameMath.Damping(currentSway, swayAmount, 0.9f);
             // Sine frequencies of 0.9 and 0.7 make the sway trace a figure that doesn't repeat
@@ -159,15 +159,15 @@ namespace FiringRange.Logic.Stage {
             this.swayVector = new Vector2(currentSway * (float)Math.Sin(0.9f * stage.Timer.TotalTimeSeconds), currentSway * (float)Math.Sin(0.7f * stage.Timer.TotalTimeSeconds));
             // A near-full deflection gets a boost: above 0.85 it is x1.25, and above 0.7 it is
             // x1.125. Only the top of the range is sped up.
-            if (rsl > 0.85)
-                rs *= 1.25f;
-            else if (rsl > 0.7)
-                rs *= 1.125f;
+            if (stickLength > 0.85)
+                stick *= 1.25f;
+            else if (stickLength > 0.7)
+                stick *= 1.125f;
             if (invertHorizontal)
-                rs.X *= -1;
+                stick.X *= -1;
             if (invertVertical)
-                rs.Y *= -1;
-            this.rotateSpeed = rs;
+                stick.Y *= -1;
+            this.rotateSpeed = stick;
             // Sensitivity is clamped to 0..1 and mapped to 0.5..2.5. The default of 0.2 gives 0.9.
             float currentSensitivity = GameMath.Interpolate(GameGlobals.MinSensitivity, GameGlobals.MaxSensitivity, GameMath.Clamp(0, 1, sensitivity));
             // Dividing by the zoom factor keeps on-screen turn speed about the same when zoomed.
@@ -224,21 +224,21 @@ namespace FiringRange.Logic.Stage {
         /// target it hits. It returns false if no target is hit or if Break refuses.
         /// </summary>
         private bool Shoot() {
-            Vector2 rads = this.YawPitch;
-            Quaternion or = Quaternion.CreateFromYawPitchRoll(rads.X, rads.Y, 0);
-            Ray deviationRay = new Ray(GameGlobals.PlayerPosition, Vector3.Transform(Vector3.Forward, or));
+            Vector2 aim = this.YawPitch;
+            Quaternion orientation = Quaternion.CreateFromYawPitchRoll(aim.X, aim.Y, 0);
+            Ray deviationRay = new Ray(GameGlobals.PlayerPosition, Vector3.Transform(Vector3.Forward, orientation));
             Target selectedTarget = null;
             float shortestDistance = float.MaxValue;
             Vector3 touchPoint = Vector3.Zero;
-            Vector3 vectorAux;
-            float lengthAux;
+            Vector3 hitPoint;
+            float distance;
             foreach(Target target in stage.Targets) {
-                if (target.Intersects(deviationRay, out vectorAux)) {
-                    lengthAux = (GameGlobals.PlayerPosition - vectorAux).Length();
-                    if (lengthAux < shortestDistance) {
+                if (target.Intersects(deviationRay, out hitPoint)) {
+                    distance = (GameGlobals.PlayerPosition - hitPoint).Length();
+                    if (distance < shortestDistance) {
                         selectedTarget = target;
-                        shortestDistance = lengthAux;
-                        touchPoint = vectorAux;
+                        shortestDistance = distance;
+                        touchPoint = hitPoint;
                     }
                 }
             }
